@@ -9,8 +9,6 @@ using System.Xml.Serialization;
 using Microsoft.Win32;
 using s4pi.Interfaces;
 using s4pi.Package;
-using s4piXmodsTool;
-using XmodsDataLib;
 
 namespace TS4SoundTool
 {
@@ -137,6 +135,8 @@ namespace TS4SoundTool
                 // Directory.GetFiles gives no ordering guarantee, so nothing below relies on the
                 // order of the result.
                 AllCPackFilesPath = Directory.GetFiles(Installation_Directory_Path, @"Client*Build*.package", SearchOption.AllDirectories);
+                // Mono returns '/'-separated paths; the folder tests below look for backslashes.
+                AllCPackFilesPath = AllCPackFilesPath.Select(f => f.Replace('/', '\\')).ToArray();
 
             }
             catch
@@ -1276,6 +1276,8 @@ namespace TS4SoundTool
                 // SimulationDeltaBuild0 and SimulationFullBuild0, and the branches below keep one
                 // of them per pack.
                 AllSPackFilesPath = Directory.GetFiles(Installation_Directory_Path, @"Simulation*Build0.package", SearchOption.AllDirectories);
+                // Mono returns '/'-separated paths; the folder tests below look for backslashes.
+                AllSPackFilesPath = AllSPackFilesPath.Select(f => f.Replace('/', '\\')).ToArray();
 
             }
             catch

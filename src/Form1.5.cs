@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Xmods.DataLib;
 using s4pi.Interfaces;
 using s4pi.Package;
-using TS4SoundTool.Properties;
 
 namespace TS4SoundTool
 {

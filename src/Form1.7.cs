@@ -791,8 +791,8 @@ namespace TS4SoundTool
                 ResourceType = resourceType;
 
                 // Any other resource type reads nothing and leaves both block lists null.
-                if (ResourceType == 0x1A5B65BB) ReadSingleBlock(s);
-                else if (ResourceType == 0x1EEF71FA) ReadHeaderless(s, 0);
+                if (ResourceType == 0x01A527DB) ReadSingleBlock(s);
+                else if (ResourceType == 0x01EEF63A) ReadHeaderless(s, 0);
                 #endregion
             }
             /// <summary>
@@ -803,8 +803,8 @@ namespace TS4SoundTool
                 #region Chunk internal properties from s
                 ResourceType = resourceType;
 
-                if (ResourceType == 0x1A5B65BB) ReadSingleBlock(s);
-                else if (ResourceType == 0x1EEF71FA) ReadHeaderless(s, part);
+                if (ResourceType == 0x01A527DB) ReadSingleBlock(s);
+                else if (ResourceType == 0x01EEF63A) ReadHeaderless(s, part);
                 #endregion
             }
 

@@ -600,11 +600,13 @@ namespace TS4SoundTool
                 bw.Write(ChannelValue);
                 byte[] A = BitConverter.GetBytes(SampleRate);
                 byte[] B = BitConverter.GetBytes(TotalSamples);
+                Array.Reverse(A);
+                Array.Reverse(B);
+                // After reversal, B[0] is the most significant byte, where the reader takes the
+                // flags from.
                 if (isLooped == 1)
                     B[0] += 32;
                 B[0] += 64;
-                Array.Reverse(A);
-                Array.Reverse(B);
                 
                 bw.Write(A);
                 bw.Write(B);
