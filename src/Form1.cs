@@ -194,6 +194,9 @@ namespace TS4SoundTool {
             SetupSkillTypes();
             SetupTerrain();
             SetupShoeTypes();
+
+            // "All" is chosen at start, so every list is filled.
+            PackFilter_comboBox.SelectedIndex = 0;
         }
 
         /// <summary>
