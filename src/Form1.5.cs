@@ -47,6 +47,8 @@ namespace TS4SoundTool
 				// declares one.
 				this.SoundEvents = new HashSet<string>();
 				this.nameMap = new Dictionary<ulong, string>();
+				// The map kept belongs to the package opened before, if any.
+				this.rieNameMap = null;
 				AudioType audioType = AudioType.SoundEvent;
 
 				var rieSet = package.FindAll(match);
