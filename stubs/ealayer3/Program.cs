@@ -177,6 +177,10 @@ namespace EALayer3
 
         static int Main(string[] args)
         {
+            // Started through a path with a backslash, as the program does, Mono does not probe
+            // this exe's folder for NLayer.dll.
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
+                System.Reflection.Assembly.LoadFrom(Path.Combine(Path.GetDirectoryName(typeof(Granule).Assembly.Location.Replace('\\', '/')), new System.Reflection.AssemblyName(e.Name).Name + ".dll"));
             try
             {
                 bool encode = false;
