@@ -1,0 +1,59 @@
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace TS4SoundTool.Tests
+{
+    public class LookupTests
+    {
+        [Fact]
+        public void LookupLoadsTheTypedInstance()
+        {
+            Form1 form = App.Start();
+            App.Answer("Lookup Instance ID", f =>
+            {
+                f.Controls["txtIID"].Text = "abcd0001";
+                f.Press("OK");
+            });
+            form.Press("btnLookup_Click");
+
+            Assert.Equal(0xABCD0001UL, form.Get<BROBX>("brobx").instance);
+            Assert.Equal("00000000ABCD0001", form.Get<TextBox>("txtHash").Text);
+            Assert.Equal(1, form.Get<DataGridView>("dgAUD").Rows.Count);
+        }
+
+        [Fact]
+        public void LookupRefusesAnInvalidInstance()
+        {
+            Form1 form = App.Start();
+            string refused = null;
+            App.Answer("Lookup Instance ID", f =>
+            {
+                f.Controls["txtIID"].Text = "not hex";
+                App.Answer("", m =>
+                {
+                    refused = m.Text;
+                    m.Close();
+                });
+                f.Press("OK");
+                f.Press("Cancel");
+            });
+            form.Press("btnLookup_Click");
+
+            Assert.NotNull(refused);
+            Assert.Null(form.Get<BROBX>("brobx"));
+        }
+
+        [Fact]
+        public void MasterLoadsTheMasterEntryAsModalMusic()
+        {
+            Form1 form = App.Start();
+            form.Press("btnMaster_Click");
+
+            BROBX entry = form.Get<BROBX>("brobx");
+            Assert.Equal(5793050233041862171UL, entry.instance);
+            Assert.Equal(AudioType.MusicModal, entry.audioType);
+            Assert.Equal(entry.sampleSize, form.Get<DataGridView>("dgAUD").Rows.Count);
+        }
+    }
+}

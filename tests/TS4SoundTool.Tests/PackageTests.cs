@@ -1,0 +1,308 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using s4pi.Interfaces;
+using s4pi.Package;
+using Xmods.DataLib;
+using Xunit;
+
+namespace TS4SoundTool.Tests
+{
+    public class PackageTests
+    {
+        static string NewFile(string extension)
+        {
+            return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
+        }
+
+        static Form1 Clone(string box, string name)
+        {
+            Form1 form = App.Start();
+            form.Get<ComboBox>(box).SelectedItem = name;
+            form.Press("btnClone_Click");
+            return form;
+        }
+
+        static string Save(Form1 form)
+        {
+            string file = NewFile(".package");
+            App.AnswerFile("Save Package", file);
+            form.Press("btnSavePackage_Click");
+            return file;
+        }
+
+        static void Open(Form1 form, string file)
+        {
+            App.AnswerFile("Open Package", file);
+            form.Press("btnPackage_Click");
+        }
+
+        static BROBX Entry(string file, ulong instance)
+        {
+            Package package = Package.OpenPackage(0, file, false);
+            IResourceIndexEntry rie = package.Find(r => r.ResourceType == 0xFD04E3BE && r.Instance == instance);
+            return rie == null ? null : new BROBX(new BinaryReader(package.GetResource(rie)));
+        }
+
+        static void Add(Form1 form, string file)
+        {
+            App.AnswerFile("Import Sound File(s)", file);
+            form.Press("btnAdd_Click");
+        }
+
+        static void SelectRow(Form1 form, int row)
+        {
+            DataGridView grid = form.Get<DataGridView>("dgAUD");
+            grid.ClearSelection();
+            grid.Rows[row].Selected = true;
+        }
+
+        static ulong Instance(Form1 form, int row)
+        {
+            return Convert.ToUInt64((string)form.Get<DataGridView>("dgAUD").Rows[row].Cells[0].Value, 16);
+        }
+
+        [Fact]
+        public void CloneCopiesTheEntryIntoANewPackageWithItsName()
+        {
+            Form1 form = Clone("SoundEvent_comboBox", "vo_greet");
+
+            Package package = form.Get<Package>("package");
+            Assert.True(form.Get<bool>("packageIsNew"));
+            Assert.Same(package, form.Get<Package[]>("selectedCPacks1")[0]);
+            Assert.True(form.Get<Button>("btnSavePackage").Enabled);
+            Assert.NotNull(package.Find(r => r.ResourceType == 0xFD04E3BE && r.Instance == FNVhash.FNV64("vo_greet_fa")));
+            BinaryReader map = new BinaryReader(package.GetResource(package.Find(r => r.ResourceType == 0x0166038C)));
+            map.ReadUInt32();
+            Assert.Equal(2, map.ReadInt32());
+            Assert.Equal(FNVhash.FNV64("vo_greet_fa"), map.ReadUInt64());
+            Assert.Equal("vo_greet_fa", new string(map.ReadChars(map.ReadInt32())));
+            Assert.Equal((ulong)AudioType.SoundEvent, map.ReadUInt64());
+        }
+
+        [Fact]
+        public void OpenPackageListsItsNamesUnderTheirTab()
+        {
+            Form1 form = Clone("AudioBumper_comboBox", "bumper_news");
+            string file = Save(form);
+            form.Press("btnCancel_Click");
+            Open(form, file);
+
+            Assert.Equal(2, form.Get<TabControl>("tabControl1").SelectedIndex);
+            Assert.Equal(new[] { "bumper_news" }, form.Items("AudioBumper_comboBox"));
+            Assert.Equal(FNVhash.FNV64("bumper_news"), form.Get<BROBX>("brobx").instance);
+        }
+
+        [Fact]
+        public void SaveWritesANewPackageAsAndAnOpenedOneInPlace()
+        {
+            Form1 form = Clone("SoundEvent_comboBox", "vo_greet");
+            string file = Save(form);
+            Assert.Equal(file, form.Get<TextBox>("txtPackage").Text);
+            Assert.False(form.Get<bool>("packageIsNew"));
+            Assert.Equal(2, Entry(file, FNVhash.FNV64("vo_greet_fa")).sampleSize);
+
+            form.Press("btnCancel_Click");
+            Open(form, file);
+            form.Get<TextBox>("txtGain").Text = "0.5";
+            SelectRow(form, 0);
+            form.Press("btnDelete_Click");
+            form.Press("btnSavePackage_Click");
+
+            BROBX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
+            Assert.Equal(0.5f, saved.gain);
+            Assert.Equal(1, saved.sampleSize);
+        }
+
+        [Fact]
+        public void CancelClosesThePackageUnsavedAndShowsTheGameLists()
+        {
+            Form1 form = Clone("SoundEvent_comboBox", "vo_greet");
+            string file = Save(form);
+            Open(form, file);
+            Assert.Equal(new[] { "vo_greet" }, form.Items("SoundEvent_comboBox"));
+            form.Press("btnDeleteAll_Click");
+            form.Press("btnCancel_Click");
+
+            Assert.Null(form.Get<Package>("package"));
+            Assert.Null(form.Get<Package[]>("selectedCPacks1")[0]);
+            Assert.Equal(string.Empty, form.Get<TextBox>("txtPackage").Text);
+            Assert.False(form.Get<Button>("btnSavePackage").Enabled);
+            Assert.Contains("vo_cheer", form.Items("SoundEvent_comboBox"));
+            Assert.Equal(2, Entry(file, FNVhash.FNV64("vo_greet_fa")).sampleSize);
+        }
+
+        [Fact]
+        public void AddedMp3IsEncodedIntoThePackageAndPlays()
+        {
+            Form1 form = Clone("AudioSFX_comboBox", "sfx_door_open");
+            Add(form, Path.Combine(App.ProgramFolder, "tone440.mp3"));
+
+            DataGridView grid = form.Get<DataGridView>("dgAUD");
+            Assert.Equal(2, grid.Rows.Count);
+            ulong instance = Instance(form, 1);
+            IResourceIndexEntry rie = form.Get<Package>("package").Find(r => r.ResourceType == 0x01A527DB && r.Instance == instance);
+            Assert.Equal(0x5A42, rie.Compressed);
+
+            form.Call("dgAUD_CellContentClick", grid, new DataGridViewCellEventArgs(grid.Columns["btnPlay"].Index, 1));
+            (double pitch, double seconds) = App.Wav(form.Get<List<TempAUD>>("destinationFiles").First(d => d.sInstance == instance.ToString("X16")).tempFileName);
+            Assert.InRange(pitch, 430, 450);
+            Assert.InRange(seconds, 0.35, 0.5);
+        }
+
+        [Fact]
+        public void AddedSnsLeavesAStubWithTheHeaderlessFlagAndSampleCount()
+        {
+            Form1 form = App.Start();
+            form.Get<ComboBox>("AudioSting_comboBox").SelectedItem = "sting_fanfare";
+            string sns = NewFile(".sns");
+            App.AnswerFile("Save Sound File", sns);
+            DataGridView grid = form.Get<DataGridView>("dgAUD");
+            form.Call("dgAUD_CellContentClick", grid, new DataGridViewCellEventArgs(grid.Columns["btnSaveAUD"].Index, 0));
+            form.Press("btnClone_Click");
+            form.Press("btnDeleteAll_Click");
+            Add(form, sns);
+
+            ulong instance = Instance(form, 0);
+            Package package = form.Get<Package>("package");
+            Stream stub = package.GetResource(package.Find(r => r.ResourceType == 0x01A527DB && r.Instance == instance));
+            Assert.Equal(8, stub.Length);
+            Form1.AUD header = new Form1.AUD(stub, 0x01A527DB);
+            Form1.AUD stream = new Form1.AUD(package.GetResource(package.Find(r => r.ResourceType == 0x01EEF63A && r.Instance == instance)), 0x01EEF63A);
+            Assert.Equal(1, header.isHeaderless);
+            Assert.Equal(stream.TotalSamples, header.TotalSamples);
+        }
+
+        [Fact]
+        public void EightMp3sBecomeOneModalTrack()
+        {
+            Form1 form = App.Start();
+            form.Press("btnMaster_Click");
+            form.Press("btnClone_Click");
+            string folder = Directory.CreateDirectory(NewFile("")).FullName;
+            for (int i = 0; i < 8; i++)
+                File.Copy(Path.Combine(App.ProgramFolder, i % 2 == 0 ? "tone440.mp3" : "tone880.mp3"), Path.Combine(folder, "t" + i + ".mp3"));
+            App.Answer("Single Modal Track", m => m.Press("Yes"));
+            Add(form, string.Join(" ", Enumerable.Range(0, 8).Select(i => "\"" + Path.Combine(folder, "t" + i + ".mp3") + "\"")));
+
+            ulong instance = Instance(form, 2);
+            Package package = form.Get<Package>("package");
+            Stream sound = package.GetResource(package.Find(r => r.ResourceType == 0x01A527DB && r.Instance == instance));
+            sound.ReadByte();
+            // The channel byte counts all channels of the eight stereo streams.
+            Assert.Equal((16 - 1) << 2, sound.ReadByte());
+        }
+
+        [Fact]
+        public void DeleteRemovesSelectedOrAllSamples()
+        {
+            Form1 form = Clone("SoundEvent_comboBox", "vo_greet");
+            ulong kept = Instance(form, 1);
+            SelectRow(form, 0);
+            form.Press("btnDelete_Click");
+            Assert.Equal(kept, Instance(form, 0));
+            Assert.True(form.Get<BROBX>("brobx").hasChanges);
+
+            form.Press("btnDeleteAll_Click");
+            Assert.Equal(0, form.Get<DataGridView>("dgAUD").Rows.Count);
+            string file = Save(form);
+            // An entry left without samples is removed from the package.
+            Assert.Null(Entry(file, FNVhash.FNV64("vo_greet_fa")));
+        }
+
+        [Fact]
+        public void SaveAllAndExportAllWriteEverySampleToTheFolder()
+        {
+            Form1 form = App.Start();
+            form.Get<ComboBox>("SoundEvent_comboBox").SelectedItem = "vo_greet";
+            string folder = Directory.CreateDirectory(NewFile("")).FullName;
+            form.Set("GlobalDirectoryName", folder);
+
+            App.Answer("Browse For Folder", f => f.Press("OK"));
+            form.Press("btnSaveAll_Click");
+            string[] raw = Directory.GetFiles(folder, "S4_01A527DB_001407EC_*.snr");
+            Assert.Equal(2, raw.Length);
+            Assert.Equal(5, File.ReadAllBytes(raw[0])[0]);
+
+            App.Answer("Browse For Folder", f => f.Press("OK"));
+            form.Press("btnExportAll_Click");
+            string[] mp3 = Directory.GetFiles(folder, "*.mp3");
+            Assert.Equal(2, mp3.Length);
+            Assert.Equal(0xFF, File.ReadAllBytes(mp3[0])[0]);
+        }
+
+        [Fact]
+        public void PropertyGridEditsAreSavedWithTheEntry()
+        {
+            Form1 form = Clone("SoundEvent_comboBox", "vo_greet");
+            string file = Save(form);
+            form.Press("btnCancel_Click");
+            Open(form, file);
+            App.Answer("Audio Configuration Properties", f =>
+            {
+                BROBX entry = (BROBX)f.Controls.OfType<PropertyGrid>().Single().SelectedObject;
+                PropertyDescriptor parentKey = TypeDescriptor.GetProperties(entry)["parentKey"];
+                parentKey.SetValue(entry, parentKey.Converter.ConvertFromString("0x00000000DEADBEEF"));
+                BROBX.ConfigurationEntry property = entry.properties[0];
+                PropertyDescriptor value = TypeDescriptor.GetProperties(property)["value"];
+                value.SetValue(property, value.Converter.ConvertFrom(new Context(property), null, "42"));
+                entry.properties.Add(new BROBX.ConfigurationEntry() { key = 0xBEEF, dataType = BROBX.eDataType.CEDT_FLOAT, value = 1.5f });
+                f.Close();
+            });
+            form.Press("btnPropertyGrid_Click");
+            Assert.Equal("00000000DEADBEEF", form.Get<TextBox>("txtParentKey").Text);
+            form.Press("btnSavePackage_Click");
+
+            BROBX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
+            Assert.Equal(0xDEADBEEFUL, saved.parentKey);
+            Assert.Equal(42u, saved.properties[0].value);
+            Assert.Equal(1.5f, saved.properties[1].value);
+        }
+
+        [Fact]
+        public void ExportListWritesTheSoundEvents()
+        {
+            Form1 form = App.Start();
+            string file = NewFile(".txt");
+            App.AnswerFile("Export Sound Event List", file);
+            form.Press("btnExport_Click");
+
+            Assert.Equal(form.Items("SoundEvent_comboBox"), File.ReadAllLines(file));
+        }
+
+        [Fact]
+        public void TabChangeSavesAndClearsTheShownEntryAndExitCloses()
+        {
+            Form1 form = Clone("SoundEvent_comboBox", "vo_greet");
+            form.Show();
+            SelectRow(form, 0);
+            form.Press("btnDelete_Click");
+            form.Get<TabControl>("tabControl1").SelectedIndex = 1;
+
+            Assert.Null(form.Get<BROBX>("brobx"));
+            Assert.Equal(0, form.Get<DataGridView>("dgAUD").Rows.Count);
+            Assert.Equal(string.Empty, form.Get<TextBox>("txtHash").Text);
+            Assert.Equal(1, Entry(Save(form), FNVhash.FNV64("vo_greet_fa")).sampleSize);
+
+            form.Press("btnExit_Click");
+            Assert.True(form.IsDisposed);
+        }
+
+        /// <summary>
+        /// What a property grid hands a type converter: the object whose property it converts.
+        /// </summary>
+        class Context : ITypeDescriptorContext
+        {
+            public Context(object instance) { Instance = instance; }
+            public object Instance { get; }
+            public IContainer Container => null;
+            public PropertyDescriptor PropertyDescriptor => null;
+            public object GetService(Type serviceType) { return null; }
+            public void OnComponentChanged() { }
+            public bool OnComponentChanging() { return true; }
+        }
+    }
+}
