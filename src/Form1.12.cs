@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace TS4SoundTool
@@ -23,9 +24,19 @@ namespace TS4SoundTool
                 StartPosition = FormStartPosition.CenterParent
             };
             PropertyGrid grid = new PropertyGrid() { Dock = DockStyle.Fill, SelectedObject = brobx };
+            Button close = new Button() { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
             propertyForm.Controls.Add(grid);
+            propertyForm.Controls.Add(close);
+            propertyForm.CancelButton = close;
             propertyForm.ShowDialog(this);
 
+            // Mono's property grid stores text typed into an object property as text, without
+            // its converter; WriteDataType needs the boxed type of the entry's dataType.
+            foreach (BROBX.ConfigurationEntry entry in brobx.properties)
+            {
+                if (entry.value is string text)
+                    entry.value = ConfigurationEntryTypeConverter.Parse(entry, text, CultureInfo.CurrentCulture);
+            }
             brobx.hasChanges = true;
             txtGain.Text = brobx.gain.ToString();
             txtParentKey.Text = brobx.parentKey.ToString("X16");

@@ -66,6 +66,14 @@ namespace TS4SoundTool
             if (text == null || entry == null)
                 return base.ConvertFrom(context, culture, value);
 
+            return Parse(entry, text, culture);
+        }
+
+        /// <summary>
+        /// Reads text into the boxed type of the entry's dataType.
+        /// </summary>
+        public static object Parse(BROBX.ConfigurationEntry entry, string text, CultureInfo culture)
+        {
             switch (entry.dataType)
             {
                 case BROBX.eDataType.CEDT_BOOL: return byte.Parse(text, culture);

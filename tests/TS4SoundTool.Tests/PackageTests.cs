@@ -246,11 +246,10 @@ namespace TS4SoundTool.Tests
                 BROBX entry = (BROBX)f.Controls.OfType<PropertyGrid>().Single().SelectedObject;
                 PropertyDescriptor parentKey = TypeDescriptor.GetProperties(entry)["parentKey"];
                 parentKey.SetValue(entry, parentKey.Converter.ConvertFromString("0x00000000DEADBEEF"));
-                BROBX.ConfigurationEntry property = entry.properties[0];
-                PropertyDescriptor value = TypeDescriptor.GetProperties(property)["value"];
-                value.SetValue(property, value.Converter.ConvertFrom(new Context(property), null, "42"));
-                entry.properties.Add(new BROBX.ConfigurationEntry() { key = 0xBEEF, dataType = BROBX.eDataType.CEDT_FLOAT, value = 1.5f });
-                f.Close();
+                // Mono's grid sets typed text into the object-typed value as it is.
+                TypeDescriptor.GetProperties(typeof(BROBX.ConfigurationEntry))["value"].SetValue(entry.properties[0], "42");
+                entry.properties.Add(new BROBX.ConfigurationEntry() { key = 0xBEEF, dataType = BROBX.eDataType.CEDT_FLOAT, value = "1.5" });
+                f.Press("Close");
             });
             form.Press("btnPropertyGrid_Click");
             Assert.Equal("00000000DEADBEEF", form.Get<TextBox>("txtParentKey").Text);
@@ -289,20 +288,6 @@ namespace TS4SoundTool.Tests
 
             form.Press("btnExit_Click");
             Assert.True(form.IsDisposed);
-        }
-
-        /// <summary>
-        /// What a property grid hands a type converter: the object whose property it converts.
-        /// </summary>
-        class Context : ITypeDescriptorContext
-        {
-            public Context(object instance) { Instance = instance; }
-            public object Instance { get; }
-            public IContainer Container => null;
-            public PropertyDescriptor PropertyDescriptor => null;
-            public object GetService(Type serviceType) { return null; }
-            public void OnComponentChanged() { }
-            public bool OnComponentChanging() { return true; }
         }
     }
 }
