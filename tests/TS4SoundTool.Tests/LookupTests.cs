@@ -23,24 +23,29 @@ namespace TS4SoundTool.Tests
         }
 
         [Fact]
-        public void LookupRefusesAnInvalidInstance()
+        public void LookupRefusesAnUnknownOrInvalidInstance()
         {
             Form1 form = App.Start();
-            string refused = null;
+            int refused = 0;
             App.Answer("Lookup Instance ID", f =>
             {
-                f.Controls["txtIID"].Text = "not hex";
-                App.Answer("", m =>
+                // An ID that no package holds, then one that is not hex: each gets a message and
+                // the prompt stays open.
+                foreach (string id in new[] { "123", "not hex" })
                 {
-                    refused = m.Text;
-                    m.Close();
-                });
-                f.Press("OK");
+                    f.Controls["txtIID"].Text = id;
+                    App.Answer("", m =>
+                    {
+                        refused++;
+                        m.Close();
+                    });
+                    f.Press("OK");
+                }
                 f.Press("Cancel");
             });
             form.Press("btnLookup_Click");
 
-            Assert.NotNull(refused);
+            Assert.Equal(2, refused);
             Assert.Null(form.Get<BROBX>("brobx"));
         }
 
