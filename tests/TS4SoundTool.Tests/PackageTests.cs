@@ -40,6 +40,17 @@ namespace TS4SoundTool.Tests
             form.Press("btnPackage_Click");
         }
 
+        /// <summary>
+        /// Saves the new package, closes it and opens its file again.
+        /// </summary>
+        static string Reopen(Form1 form)
+        {
+            string file = Save(form);
+            form.Press("btnCancel_Click");
+            Open(form, file);
+            return file;
+        }
+
         static BROBX Entry(string file, ulong instance)
         {
             Package package = Package.OpenPackage(0, file, false);
@@ -87,9 +98,7 @@ namespace TS4SoundTool.Tests
         public void OpenPackageListsItsNamesUnderTheirTab()
         {
             Form1 form = Clone("AudioBumper_comboBox", "bumper_news");
-            string file = Save(form);
-            form.Press("btnCancel_Click");
-            Open(form, file);
+            Reopen(form);
 
             Assert.Equal(2, form.Get<TabControl>("tabControl1").SelectedIndex);
             Assert.Equal(new[] { "bumper_news" }, form.Items("AudioBumper_comboBox"));
@@ -238,9 +247,7 @@ namespace TS4SoundTool.Tests
         public void PropertyGridEditsAreSavedWithTheEntry()
         {
             Form1 form = Clone("SoundEvent_comboBox", "vo_greet");
-            string file = Save(form);
-            form.Press("btnCancel_Click");
-            Open(form, file);
+            string file = Reopen(form);
             App.Answer("Audio Configuration Properties", f =>
             {
                 BROBX entry = (BROBX)f.Controls.OfType<PropertyGrid>().Single().SelectedObject;
