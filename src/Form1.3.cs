@@ -566,7 +566,8 @@ namespace TS4SoundTool
                                         if (RunEALayer3(EALayer3Action.Decode, SoundFormat.mp3, channel, new string[] { sourceFiles[index.Value].tempFileName }, destinationFiles[index.Value].tempFileName) != 0)
                                             return;
                                     }
-                                    destinationFiles[index.Value].sInstance = sourceFiles[index.Value].sInstance;
+                                    // The slot is marked only while it holds the sample's WAV, which Play reuses.
+                                    destinationFiles[index.Value].sInstance = saveFileDialog.FileName.EndsWith(".mp3", StringComparison.InvariantCultureIgnoreCase) ? string.Empty : sourceFiles[index.Value].sInstance;
 
                                     // Save converted WAV or MP3 to file
                                     FileInfo destFile = new FileInfo(destinationFiles[index.Value].tempFileName);

@@ -683,6 +683,8 @@ namespace TS4SoundTool
             Cursor.Current = Cursors.Default;
 
             dgAUD.Rows.Add(new object[] { sInstance, openFileName, "Play", "Save As", "Info" });
+            // Every row needs a slot to play from.
+            CreateTempFiles(dgAUD.Rows.Count);
         }
         private void btnDelete_Click(object sender, EventArgs e)
         {
@@ -861,7 +863,8 @@ namespace TS4SoundTool
                             if (RunEALayer3(EALayer3Action.Decode, SoundFormat.mp3, null, new string[] { sourceFiles[RecordPosition.Value].tempFileName}, destinationFiles[RecordPosition.Value].tempFileName) != 0)
                                 return;
 
-                            destinationFiles[RecordPosition.Value].sInstance = sourceFiles[RecordPosition.Value].sInstance;
+                            // The slot now holds an MP3, not the WAV that Play reuses.
+                            destinationFiles[RecordPosition.Value].sInstance = string.Empty;
 
                             FileInfo fileInfo = new FileInfo(destinationFiles[RecordPosition.Value].tempFileName);
                             fileInfo.CopyTo(outputFileName, true);

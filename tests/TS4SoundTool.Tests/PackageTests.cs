@@ -149,17 +149,22 @@ namespace TS4SoundTool.Tests
         {
             Form1 form = Clone("AudioSFX_comboBox", "sfx_door_open");
             Add(form, Path.Combine(App.ProgramFolder, "tone440.mp3"));
+            Add(form, Path.Combine(App.ProgramFolder, "tone880.mp3"));
 
             DataGridView grid = form.Get<DataGridView>("dgAUD");
-            Assert.Equal(2, grid.Rows.Count);
-            ulong instance = Instance(form, 1);
-            IResourceIndexEntry rie = form.Get<Package>("package").Find(r => r.ResourceType == 0x01A527DB && r.Instance == instance);
+            Assert.Equal(3, grid.Rows.Count);
+            IResourceIndexEntry rie = form.Get<Package>("package").Find(r => r.ResourceType == 0x01A527DB && r.Instance == Instance(form, 1));
             Assert.Equal(0x5A42, rie.Compressed);
 
-            form.Call("dgAUD_CellContentClick", grid, new DataGridViewCellEventArgs(grid.Columns["btnPlay"].Index, 1));
-            (double pitch, double seconds) = App.Wav(form.Get<List<TempAUD>>("destinationFiles").First(d => d.sInstance == instance.ToString("X16")).tempFileName);
-            Assert.InRange(pitch, 430, 450);
-            Assert.InRange(seconds, 0.35, 0.5);
+            // Every row, the entry's own and the added ones, plays from a slot of its own.
+            (double pitch, double seconds)[] played = Enumerable.Range(0, 3).Select(row =>
+            {
+                form.Call("dgAUD_CellContentClick", grid, new DataGridViewCellEventArgs(grid.Columns["btnPlay"].Index, row));
+                return App.Wav(form.Get<List<TempAUD>>("destinationFiles").First(d => d.sInstance == Instance(form, row).ToString("X16")).tempFileName);
+            }).ToArray();
+            Assert.InRange(played[1].pitch, 430, 450);
+            Assert.InRange(played[1].seconds, 0.35, 0.5);
+            Assert.InRange(played[2].pitch, 870, 890);
         }
 
         [Fact]

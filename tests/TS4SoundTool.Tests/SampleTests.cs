@@ -36,6 +36,19 @@ namespace TS4SoundTool.Tests
             (double pitch, double seconds) = App.Wav(PlayedWav(form));
             Assert.InRange(seconds, 0.35, 0.5);
             Assert.Contains(new[] { 440, 660, 880 }, p => Math.Abs(p - pitch) < 10);
+
+            // Save As .mp3 and Export all decode an MP3 into the same slot; Play decodes again.
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            App.AnswerFile("Save Sound File", Path.Combine(folder, "door.mp3"));
+            ClickCell(form, "btnSaveAUD", 0);
+            ClickCell(form, "btnPlay", 0);
+            Assert.InRange(App.Wav(PlayedWav(form)).pitch, pitch - 1, pitch + 1);
+
+            form.Set("GlobalDirectoryName", folder);
+            App.Answer("Browse For Folder", f => f.Press("OK"));
+            form.Press("btnExportAll_Click");
+            ClickCell(form, "btnPlay", 0);
+            Assert.InRange(App.Wav(PlayedWav(form)).pitch, pitch - 1, pitch + 1);
         }
 
         [Fact]
