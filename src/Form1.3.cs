@@ -157,10 +157,10 @@ namespace TS4SoundTool
             // the sample IDs in dgAUD, and both are replaced further down when brobx is reset and
             // the grid is cleared.
             SaveBROBXtoPackage();
-            // With no first package, a modal music name carries its instance as a hex suffix after
-            // the last underscore, so "x_1A2B" gives 0x1A2B. A non-hex suffix throws. With no
-            // underscore, the whole name is parsed.
-            if (audioType == AudioType.MusicModal && selectedCPacks1[0] == null)
+            // A modal music name carries its instance as a hex suffix after the last underscore, so
+            // "x_1A2B" gives 0x1A2B. A non-hex suffix throws. With no underscore (the Master entry
+            // in a package's name map), the whole name is parsed.
+            if (audioType == AudioType.MusicModal)
             {
                 int idx = hashName.LastIndexOf('_');
                 ulong inst = Convert.ToUInt64(hashName.Substring(idx + 1), 16);

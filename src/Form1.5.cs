@@ -25,9 +25,10 @@ namespace TS4SoundTool
 			{
 				// The path is shown even if opening fails below.
 				txtPackage.Text = ofd.FileName;
-				package = OpenPackage(ofd.FileName, true);
+				Package opened = OpenPackage(ofd.FileName, true);
 				// On failure the previous package's lists and state are left as they were.
-				if (package == null) return;
+				if (opened == null) return;
+				package = opened;
 				this.packageIsNew = false;
 				// The array is built only once. Opening another package later replaces only slot
 				// 0.

@@ -97,12 +97,30 @@ namespace TS4SoundTool.Tests
         [Fact]
         public void OpenPackageListsItsNamesUnderTheirTab()
         {
-            Form1 form = Clone("AudioBumper_comboBox", "bumper_news");
-            Reopen(form);
+            Form1 form = Clone("SoundEvent_comboBox", "vo_laugh");
+            // A shown window's tab control raises its change events.
+            form.Show();
+            string voices = Save(form);
+            form.Press("btnCancel_Click");
+            form.Get<ComboBox>("AudioBumper_comboBox").SelectedItem = "bumper_news";
+            form.Press("btnClone_Click");
+            string bumper = Save(form);
+            Open(form, voices);
+            Assert.Equal(FNVhash.FNV64("vo_laugh_fa"), form.Get<BROBX>("brobx").instance);
+            // The voice type of the first package's event is not added to the second's names.
+            Open(form, bumper);
 
             Assert.Equal(2, form.Get<TabControl>("tabControl1").SelectedIndex);
             Assert.Equal(new[] { "bumper_news" }, form.Items("AudioBumper_comboBox"));
             Assert.Equal(FNVhash.FNV64("bumper_news"), form.Get<BROBX>("brobx").instance);
+
+            // A modal name is read as the instance it carries, also from a package.
+            form.Press("btnCancel_Click");
+            form.Get<ComboBox>("ModalMusic_comboBox").SelectedItem = "modal_romance_BG_00000000ABCD0001";
+            form.Press("btnClone_Click");
+            Reopen(form);
+            Assert.Equal(1, form.Get<TabControl>("tabControl1").SelectedIndex);
+            Assert.Equal(0xABCD0001UL, form.Get<BROBX>("brobx").instance);
         }
 
         [Fact]
@@ -119,6 +137,11 @@ namespace TS4SoundTool.Tests
             form.Get<TextBox>("txtGain").Text = "0.5";
             SelectRow(form, 0);
             form.Press("btnDelete_Click");
+            // A file that is not a package is refused, and the package open before stays open.
+            string wav = NewFile(".wav");
+            File.WriteAllBytes(wav, new byte[64]);
+            App.Answer("", m => m.Press("OK"));
+            Open(form, wav);
             form.Press("btnSavePackage_Click");
 
             BROBX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
@@ -208,6 +231,10 @@ namespace TS4SoundTool.Tests
             sound.ReadByte();
             // The channel byte counts all channels of the eight stereo streams.
             Assert.Equal((16 - 1) << 2, sound.ReadByte());
+
+            // The Master clone is listed under its instance in hex, which is read back as such.
+            Reopen(form);
+            Assert.Equal(instance, Instance(form, 2));
         }
 
         [Fact]
