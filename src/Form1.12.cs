@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace TS4SoundTool
@@ -28,14 +30,27 @@ namespace TS4SoundTool
             propertyForm.Controls.Add(grid);
             propertyForm.Controls.Add(close);
             propertyForm.CancelButton = close;
+            Dictionary<BROBX.ConfigurationEntry, object> before = brobx.properties.ToDictionary(entry => entry, entry => entry.value);
             propertyForm.ShowDialog(this);
 
             // Mono's property grid stores text typed into an object property as text, without
-            // its converter; WriteDataType needs the boxed type of the entry's dataType.
+            // its converter; WriteDataType needs the boxed type of the entry's dataType. Text
+            // that cannot be read so is refused, and the entry keeps its value from before.
             foreach (BROBX.ConfigurationEntry entry in brobx.properties)
             {
                 if (entry.value is string text)
-                    entry.value = ConfigurationEntryTypeConverter.Parse(entry, text, CultureInfo.CurrentCulture);
+                {
+                    try
+                    {
+                        entry.value = ConfigurationEntryTypeConverter.Parse(entry, text, CultureInfo.CurrentCulture);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show($"Invalid value {text} for property {entry.key:X8}: {ex.Message}");
+                        before.TryGetValue(entry, out object value);
+                        entry.value = value;
+                    }
+                }
             }
             brobx.hasChanges = true;
             txtGain.Text = brobx.gain.ToString();

@@ -286,9 +286,11 @@ namespace TS4SoundTool.Tests
                 PropertyDescriptor parentKey = TypeDescriptor.GetProperties(entry)["parentKey"];
                 parentKey.SetValue(entry, parentKey.Converter.ConvertFromString("0x00000000DEADBEEF"));
                 // Mono's grid sets typed text into the object-typed value as it is.
-                TypeDescriptor.GetProperties(typeof(BROBX.ConfigurationEntry))["value"].SetValue(entry.properties[0], "42");
+                TypeDescriptor.GetProperties(typeof(BROBX.ConfigurationEntry))["value"].SetValue(entry.properties[0], "abc");
                 entry.properties.Add(new BROBX.ConfigurationEntry() { key = 0xBEEF, dataType = BROBX.eDataType.CEDT_FLOAT, value = "1.5" });
                 f.Press("Close");
+                // The UINT32 property's text is refused, and it keeps its value.
+                App.Answer("", m => m.Press("OK"));
             });
             form.Press("btnPropertyGrid_Click");
             Assert.Equal("00000000DEADBEEF", form.Get<TextBox>("txtParentKey").Text);
@@ -296,7 +298,7 @@ namespace TS4SoundTool.Tests
 
             BROBX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
             Assert.Equal(0xDEADBEEFUL, saved.parentKey);
-            Assert.Equal(42u, saved.properties[0].value);
+            Assert.Equal(7u, saved.properties[0].value);
             Assert.Equal(1.5f, saved.properties[1].value);
         }
 
