@@ -48,13 +48,9 @@ namespace TS4SoundTool
             {
                 box.SelectedItem = null;
             }
-            // As SoundEvent_comboBox_SelectedValueChanged leaves them for no event, also when the
-            // name boxes were emptied before and no change event fires.
-            foreach (ComboBox box in new ComboBox[] { VoiceType_comboBox, EmotionType_comboBox, SkillType_comboBox, Terrain_comboBox, ShoeType_comboBox })
-            {
-                box.SelectedIndex = 0;
-                box.Enabled = false;
-            }
+            // Resets the variant boxes for no event, also when the name boxes were emptied before
+            // and no change event fires.
+            SoundEvent_comboBox_SelectedValueChanged(null, null);
         }
 
         public partial class AUEV
