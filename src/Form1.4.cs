@@ -174,9 +174,8 @@ namespace TS4SoundTool
                     foreach (string f in openFileDialog1.FileNames)
                     {
                         FileInfo fi = new FileInfo(f);
-                        // The extension comparison is case-sensitive, so ".MP3" files are not
-                        // counted.
-                        if (fi.Extension == ".mp3") mp3Count++;
+                        // The extension comparison ignores case, so ".MP3" files are counted.
+                        if (fi.Extension.Equals(".mp3", StringComparison.InvariantCultureIgnoreCase)) mp3Count++;
                     }
 
                     if (mp3Count == 8)
@@ -245,7 +244,7 @@ namespace TS4SoundTool
 
             // Only .sns is imported as a split sound. Both .mp3 and .snr take the 27600859u route,
             // and mp3 is encoded first.
-            if (fi.Extension == ".sns")
+            if (fi.Extension.Equals(".sns", StringComparison.InvariantCultureIgnoreCase))
             {
                 toConvertFormat = SoundFormat.sns;
                 previousExtension = 32437818u;
@@ -338,7 +337,7 @@ namespace TS4SoundTool
 
                 int RecordPosition = sourceFiles.IndexOf(MyTempFile);
 
-                if (fi.Extension == ".mp3")
+                if (fi.Extension.Equals(".mp3", StringComparison.InvariantCultureIgnoreCase))
                 {
 
                     // If encoding fails, the method returns before any resource or grid row is
@@ -365,7 +364,7 @@ namespace TS4SoundTool
                     {
                         AUD aud = new AUD(fileStream, previousExtension);
 
-                        if (fi.Extension == ".mp3")
+                        if (fi.Extension.Equals(".mp3", StringComparison.InvariantCultureIgnoreCase))
                         {
                             
                             int NumRepeat = 0;
@@ -509,7 +508,7 @@ namespace TS4SoundTool
                     {
                         AUD aud = new AUD(fileStream, previousExtension);
 
-                        if (fi.Extension == ".mp3")
+                        if (fi.Extension.Equals(".mp3", StringComparison.InvariantCultureIgnoreCase))
                         {
 
                             // Needs at least two granules. Both reductions are charged to

@@ -171,13 +171,18 @@ namespace TS4SoundTool.Tests
         public void AddedMp3IsEncodedIntoThePackageAndPlays()
         {
             Form1 form = Clone("AudioSFX_comboBox", "sfx_door_open");
-            Add(form, Path.Combine(App.ProgramFolder, "tone440.mp3"));
+            // The extension is matched whatever its case.
+            string upper = NewFile(".MP3");
+            File.Copy(Path.Combine(App.ProgramFolder, "tone440.mp3"), upper);
+            Add(form, upper);
             Add(form, Path.Combine(App.ProgramFolder, "tone880.mp3"));
 
             DataGridView grid = form.Get<DataGridView>("dgAUD");
             Assert.Equal(3, grid.Rows.Count);
             IResourceIndexEntry rie = form.Get<Package>("package").Find(r => r.ResourceType == 0x01A527DB && r.Instance == Instance(form, 1));
             Assert.Equal(0x5A42, rie.Compressed);
+            // Encoded: the sound starts with its codec, not with the MP3's frame sync.
+            Assert.Equal(5, form.Get<Package>("package").GetResource(rie).ReadByte());
 
             // Every row, the entry's own and the added ones, plays from a slot of its own.
             (double pitch, double seconds)[] played = Enumerable.Range(0, 3).Select(row =>
