@@ -552,6 +552,7 @@ namespace TS4SoundTool
 							btnSaveAll.Enabled = true;
 							btnExportAll.Enabled = true;
 						}
+						break;
 					}
 				}
 			}

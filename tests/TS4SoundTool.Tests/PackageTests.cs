@@ -240,6 +240,9 @@ namespace TS4SoundTool.Tests
             // The Master clone is listed under its instance in hex, which is read back as such.
             Reopen(form);
             Assert.Equal(instance, Instance(form, 2));
+            // Master shows the opened package's copy, not the game's.
+            form.Press("btnMaster_Click");
+            Assert.Equal(instance, Instance(form, 2));
         }
 
         [Fact]
