@@ -73,10 +73,10 @@ namespace TS4SoundTool
 						string name = new string(reader.ReadChars(strLen));
 						// The "AudioType" entry carries the category in its id and is not a sound
 						// name. Only ids 0 to 8 are taken. A larger id falls through and is stored
-						// as a name. If several maps hold this entry, the last one read decides
-						// the category.
+						// as a name. If several maps hold this entry or a name's id, the last
+						// one read decides the category or the name.
 						if (name == "AudioType" && diid >= 0 && diid <= 8) audioType = (AudioType)diid;
-						else nameMap.Add(diid, name);
+						else nameMap[diid] = name;
 						dictionaryEntries--;
 					}
 

@@ -102,6 +102,10 @@ namespace TS4SoundTool.Tests
             form.Show();
             string voices = Save(form);
             form.Press("btnCancel_Click");
+            // A second name map that repeats the first one's ids.
+            Package merged = Package.OpenPackage(0, voices, true);
+            merged.AddResource(new TGIBlock(0, null, 0x0166038C, 0, 1), merged.GetResource(merged.Find(r => r.ResourceType == 0x0166038C)), true);
+            merged.SavePackage();
             form.Get<ComboBox>("AudioBumper_comboBox").SelectedItem = "bumper_news";
             form.Press("btnClone_Click");
             string bumper = Save(form);
