@@ -398,8 +398,8 @@ namespace TS4SoundTool {
 									ModalMusic.Add(sound + "_" + allPackKeys[i] + "_" + vm.Instance.ToString("X16"));
 									// A BG instance is also stored under its own key, so instances
 									// read later whose parent is this one still resolve to the
-									// sound.
-									if (allPackKeys[i] == "BG") modalNameMap.Add(vm.Instance, sound);
+									// sound. A key that already names a track keeps that name.
+									if (allPackKeys[i] == "BG" && !modalNameMap.ContainsKey(vm.Instance)) modalNameMap.Add(vm.Instance, sound);
 								}
 								// Records instances whose parent is a station but which are not
 								// stations themselves.

@@ -23,6 +23,8 @@ namespace TS4SoundTool.Tests
             string[] all = AllNames(form);
             Assert.Contains("vo_greet", all);
             Assert.Contains("vo_cheer", all);
+            // A music instance keyed by the hash of a track name is listed too.
+            Assert.Contains("modal_romance_BG_" + FNVhash.FNV64("modal_romance_intro").ToString("X16"), all);
             Assert.All(Boxes, b => Assert.NotEmpty(form.Items(b)));
 
             form.Get<ComboBox>("PackFilter_comboBox").SelectedItem = "Base Game";
