@@ -528,11 +528,11 @@ namespace TS4SoundTool
                     bs.Write(GR.Index, 1);
 
                     // The terminator granule has only its header fields. They are padded to a byte
-                    // boundary and the loop ends.
+                    // boundary and the block ends; a later block follows with its own header.
                     if ((GR.MPEGversion == 0) && (GR.MPEGsampleRateIndex == 0) && (GR.MPEGchannelMode == 0) && (GR.MPEGmodeExtension == 0) && (GR.Index == 0))
                     {
                         bs.Align();
-                        break;
+                        continue;
                     }
                     
                     if ((GR.Index == 1) && (GR.MPEGversion == 3))
