@@ -372,9 +372,9 @@ namespace TS4SoundTool
                                         S3ChannelList[cur_chnl].frames[i].indices[1] = (ushort)((value << 12) >> 22);
                                         S3ChannelList[cur_chnl].frames[i].indices[0] = (ushort)((value << 22) >> 22);
                                         break;
-                                    // Width-0 types, and F3, whose width 3 has no case, read no
-                                    // indices, so only the frame's 4 bytes of tick and flags are
-                                    // consumed. Write likewise writes nothing for them.
+                                    // Width-0 types read no indices, so only the frame's 4 bytes of
+                                    // tick and flags are consumed. Write likewise writes nothing
+                                    // for them.
                                     default: 
                                         S3ChannelList[cur_chnl].frames[i].indices = new ushort[0];
                                         break;
@@ -469,6 +469,8 @@ namespace TS4SoundTool
                     }
                 }
 
+                // The rig id is present only from version 17 on, as on read.
+                if (version1 >= 17) w.Write(rig);
                 codecDataPosition = w.BaseStream.Position;
                 w.Write((int)0); // Placeholder value.
 
@@ -631,11 +633,10 @@ namespace TS4SoundTool
                         return 10;
                     case ChannelType.F1:
                     case ChannelType.F2:
+                    case ChannelType.F3:
                     case ChannelType.F4:
                     case ChannelType.F4_SuperHighPrecision_Quaternion:
                         return 2;
-                    case ChannelType.F3:
-                        return 3;
                     case ChannelType.F1_Zero:
                     case ChannelType.F2_Zero:
                     case ChannelType.F3_Zero:
