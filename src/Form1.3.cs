@@ -402,9 +402,10 @@ namespace TS4SoundTool
                                 promptChannel.Controls.Add(cancellation);
                                 promptChannel.AcceptButton = confirmation;
 
-                                if (promptChannel.ShowDialog() == DialogResult.OK)
-                                    channel = (int)input.Value;
-                                else
+                                DialogResult picked = promptChannel.ShowDialog();
+                                channel = (int)input.Value;
+                                promptChannel.Dispose();
+                                if (picked != DialogResult.OK)
                                     return;
                             }
                             // A non-zero result from the transcoder aborts silently, and sInstance
@@ -551,9 +552,10 @@ namespace TS4SoundTool
                                         promptChannel.Controls.Add(cancellation);
                                         promptChannel.AcceptButton = confirmation;
 
-                                        if (promptChannel.ShowDialog() == DialogResult.OK)
-                                            channel = (int)input.Value;
-                                        else
+                                        DialogResult picked = promptChannel.ShowDialog();
+                                        channel = (int)input.Value;
+                                        promptChannel.Dispose();
+                                        if (picked != DialogResult.OK)
                                             return;
                                     }
                                     if (saveFileDialog.FileName.EndsWith(".wav", StringComparison.InvariantCultureIgnoreCase))
@@ -773,6 +775,8 @@ namespace TS4SoundTool
                             audDetails.Font = new Font(FontFamily.GenericMonospace, audDetails.Font.Size);
                             audDetails.Text = sb.ToString();
                             audPopup.ShowDialog();
+                            audPopup.Dispose();
+                            audDetails.Font.Dispose();
                         }
                     }
                 }

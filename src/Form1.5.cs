@@ -420,6 +420,8 @@ namespace TS4SoundTool
 					}
 				}
 			}
+			promptName.Dispose();
+			this.IIDErrorProvider.Dispose();
 		}
 
 		private void txtIID_Validated(object sender, EventArgs e)
@@ -661,7 +663,9 @@ namespace TS4SoundTool
 			process.BeginErrorReadLine();
 			// Blocks the UI thread until the tool finishes. The caller interprets the exit code.
 			process.WaitForExit();
-			return process.ExitCode;
+			int exitCode = process.ExitCode;
+			process.Dispose();
+			return exitCode;
 		}
 
 		private static void OutputDataHandler(object sendingProcess, DataReceivedEventArgs outLine)

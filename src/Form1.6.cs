@@ -242,7 +242,7 @@ namespace TS4SoundTool {
 									DATA.ObjectRef objKeyValue1 = (DATA.ObjectRef)tableInfo3.mnValues[objKeyValue.mValue, 0];
 									if (objKeyValue1.mValue != RELOFFSET_NULL && (uint)tableInfo1.mnValues[objKeyValue1.mValue, 1] == TKey) {
 										DATA.ObjectRef val3 = (DATA.ObjectRef)tableInfo1.mnValues[objKeyValue1.mValue, 2];
-										v = GetXmlAttributes(val3.mValue);
+										v = val3.mDataOffset != RELOFFSET_NULL ? GetXmlAttributes(val3.mValue) : new Dictionary<string, string>();
 										v1 = string.Empty;
 										if (v.TryGetValue("p", out v1)) {
 											if (!MusicClips.Contains(v1)) MusicClips.Add(Path.GetFileNameWithoutExtension(v1));

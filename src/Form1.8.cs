@@ -891,7 +891,7 @@ namespace TS4SoundTool
                                     // can be read in any order.
                                     br.BaseStream.Seek(rowStart + column.mnOffset, SeekOrigin.Begin);
                                     tableInfo.mnValues[r, c++] = ReadData(br, column.mnDataType);
-                                    uint result = GetAlignmentForType(tableInfo.mnDataType);
+                                    uint result = GetAlignmentForType(column.mnDataType);
                                     if (result > alignment)
                                         alignment = result;
                                 }
