@@ -32,6 +32,7 @@ namespace TS4SoundTool
             propertyForm.CancelButton = close;
             Dictionary<BROBX.ConfigurationEntry, object> before = brobx.properties.ToDictionary(entry => entry, entry => entry.value);
             propertyForm.ShowDialog(this);
+            propertyForm.Dispose();
 
             // Mono's property grid stores text typed into an object property as text, without
             // its converter; WriteDataType needs the boxed type of the entry's dataType. Text
