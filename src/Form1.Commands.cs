@@ -387,33 +387,33 @@ namespace TS4SoundTool
 			this.IIDErrorProvider.SetIconPadding(tbIID, 1);
 			this.IIDErrorProvider.BlinkStyle = ErrorBlinkStyle.NeverBlink;
 
-			// OK is only reached when btnLookupOK_Click loaded brobx.
+			// OK is only reached when btnLookupOK_Click loaded propx.
 			if (promptName.ShowDialog() == DialogResult.OK)
 			{
 				dgAUD.Rows.Clear();
 				dgAUD.Refresh();
 
-				if (this.brobx != null)
+				if (this.propx != null)
 				{
 					btnClone.Enabled = true;
-					txtParentKey.Text = this.brobx.parentKey.ToString("X16");
-					txtGain.Text = this.brobx.gain.ToString();
+					txtParentKey.Text = this.propx.parentKey.ToString("X16");
+					txtGain.Text = this.propx.gain.ToString();
 
-					if (this.brobx.sampleSize > 0)
+					if (this.propx.sampleSize > 0)
 					{
-						for (int i = 0; i < this.brobx.sampleSize; i++)
+						for (int i = 0; i < this.propx.sampleSize; i++)
 						{
 							string name = string.Empty;
 							// TryGetValue leaves name null when the sample is unknown, and the
 							// cell shows blank.
-							audNameMap.TryGetValue(this.brobx.samples[i], out name);
+							audNameMap.TryGetValue(this.propx.samples[i], out name);
 							// Columns are: hex instance, name, then the three action button
 							// labels.
-							dgAUD.Rows.Add(new string[] { this.brobx.samples[i].ToString("X16"), name, "Play", "Save As", "Info" });
+							dgAUD.Rows.Add(new string[] { this.propx.samples[i].ToString("X16"), name, "Play", "Save As", "Info" });
 						}
 
 						// Create the Temp(omporary) Files
-						CreateTempFiles(this.brobx.sampleSize);
+						CreateTempFiles(this.propx.sampleSize);
 
 						btnSaveAll.Enabled = true;
 						btnExportAll.Enabled = true;
@@ -485,14 +485,14 @@ namespace TS4SoundTool
 							Stream s = package.GetResource(rie);
 							s.Position = 0;
 							BinaryReader reader = new BinaryReader(s);
-							this.brobx = new BROBX(reader);
+							this.propx = new PROPX(reader);
 
-							this.brobx.name = lookupIID.ToString("X16");
-							this.brobx.instance = tgiLookup0.Instance;
+							this.propx.name = lookupIID.ToString("X16");
+							this.propx.instance = tgiLookup0.Instance;
 							// A looked-up entry is always tagged SoundEvent, so encoding feeds it
 							// a single input.
-							this.brobx.audioType = AudioType.SoundEvent;
-							this.brobx.hasChanges = false;
+							this.propx.audioType = AudioType.SoundEvent;
+							this.propx.hasChanges = false;
 							txtHash.Text = lookupIID.ToString("X16");
 							txtHash.ForeColor = Color.Black;
 							prompt.DialogResult = DialogResult.OK;
@@ -522,13 +522,13 @@ namespace TS4SoundTool
 						Stream s = package.GetResource(rie);
 						s.Position = 0;
 						BinaryReader reader = new BinaryReader(s);
-						this.brobx = new BROBX(reader);
+						this.propx = new PROPX(reader);
 
-						this.brobx.name = tgiLookup4.Instance.ToString("X16");
-						this.brobx.instance = tgiLookup4.Instance;
+						this.propx.name = tgiLookup4.Instance.ToString("X16");
+						this.propx.instance = tgiLookup4.Instance;
 						// Tagging as MusicModal makes RunEALayer3 pass eight inputs when encoding.
-						this.brobx.audioType = AudioType.MusicModal;
-						this.brobx.hasChanges = false;
+						this.propx.audioType = AudioType.MusicModal;
+						this.propx.hasChanges = false;
 						this.txtHash.Text = tgiLookup4.Instance.ToString("X16");
 						this.txtHash.ForeColor = Color.Black;
 
@@ -536,20 +536,20 @@ namespace TS4SoundTool
 						this.dgAUD.Refresh();
 
 						btnClone.Enabled = true;
-						txtParentKey.Text = this.brobx.parentKey.ToString("X16");
-						txtGain.Text = this.brobx.gain.ToString();
+						txtParentKey.Text = this.propx.parentKey.ToString("X16");
+						txtGain.Text = this.propx.gain.ToString();
 
-						if (this.brobx.sampleSize > 0)
+						if (this.propx.sampleSize > 0)
 						{
-							for (int i = 0; i < this.brobx.sampleSize; i++)
+							for (int i = 0; i < this.propx.sampleSize; i++)
 							{
 								string name = string.Empty;
-								audNameMap.TryGetValue(this.brobx.samples[i], out name);
-								dgAUD.Rows.Add(new string[] { this.brobx.samples[i].ToString("X16"), name, "Play", "Save As", "Info" });
+								audNameMap.TryGetValue(this.propx.samples[i], out name);
+								dgAUD.Rows.Add(new string[] { this.propx.samples[i].ToString("X16"), name, "Play", "Save As", "Info" });
 							}
 
 							// Create the Temp(omporary) Files
-							CreateTempFiles(this.brobx.sampleSize);
+							CreateTempFiles(this.propx.sampleSize);
 
 							btnSaveAll.Enabled = true;
 							btnExportAll.Enabled = true;
@@ -623,8 +623,8 @@ namespace TS4SoundTool
 			else if (Action == EALayer3Action.Encode)
 			{
 				process.StartInfo.Arguments = "-E \"" + InputFilenames[0] + "\"";
-				// brobx must be loaded before encoding.
-				if (this.brobx.audioType == AudioType.MusicModal)
+				// propx must be loaded before encoding.
+				if (this.propx.audioType == AudioType.MusicModal)
 				{
 					// Modal music always gets eight inputs. If fewer than eight names are given,
 					// the first file is repeated for the remaining seven slots.

@@ -107,7 +107,7 @@ namespace TS4SoundTool
             string selectedSoundEvent = (string)SoundEvent_comboBox.SelectedItem;
             if (selectedSoundEvent != null)
             {
-                LoadBROBX(selectedSoundEvent, AudioType.SoundEvent);
+                LoadPROPX(selectedSoundEvent, AudioType.SoundEvent);
             }
         }
 
@@ -118,7 +118,7 @@ namespace TS4SoundTool
             string selectedSoundEvent = (string)SoundEvent_comboBox.SelectedItem;
             if (selectedSoundEvent != null)
             {
-                LoadBROBX(selectedSoundEvent, AudioType.SoundEvent);
+                LoadPROPX(selectedSoundEvent, AudioType.SoundEvent);
             }
         }
 
@@ -129,7 +129,7 @@ namespace TS4SoundTool
             string selectedSoundEvent = (string)SoundEvent_comboBox.SelectedItem;
             if (selectedSoundEvent != null)
             {
-                LoadBROBX(selectedSoundEvent, AudioType.SoundEvent);
+                LoadPROPX(selectedSoundEvent, AudioType.SoundEvent);
             }
         }
 
@@ -140,7 +140,7 @@ namespace TS4SoundTool
             string selectedSoundEvent = (string)SoundEvent_comboBox.SelectedItem;
             if (selectedSoundEvent != null)
             {
-                LoadBROBX(selectedSoundEvent, AudioType.SoundEvent);
+                LoadPROPX(selectedSoundEvent, AudioType.SoundEvent);
             }
         }
 
@@ -149,14 +149,14 @@ namespace TS4SoundTool
         /// prepares temp files. On failure it shows "Not found" and disables the clone and bulk
         /// buttons.
         /// </summary>
-        private void LoadBROBX(string hashName, AudioType audioType)
+        private void LoadPROPX(string hashName, AudioType audioType)
         {
             TGI tgi = null;
             Cursor.Current = Cursors.WaitCursor;
-            // Pending edits must be saved before anything else. Saving reads brobx.instance and
-            // the sample IDs in dgAUD, and both are replaced further down when brobx is reset and
+            // Pending edits must be saved before anything else. Saving reads propx.instance and
+            // the sample IDs in dgAUD, and both are replaced further down when propx is reset and
             // the grid is cleared.
-            SaveBROBXtoPackage();
+            SavePROPXtoPackage();
             // A modal music name carries its instance as a hex suffix after the last underscore, so
             // "x_1A2B" gives 0x1A2B. A non-hex suffix throws. With no underscore (the Master entry
             // in a package's name map), the whole name is parsed.
@@ -188,18 +188,18 @@ namespace TS4SoundTool
             txtHash.Text = tgi.Instance.ToString("X16");
             txtHash.ForeColor = Color.Black;
 
-            Predicate<IResourceIndexEntry> match_brobx = r => r.ResourceType == tgi.Type && r.ResourceGroup == tgi.Group && r.Instance == tgi.Instance;
+            Predicate<IResourceIndexEntry> match_propx = r => r.ResourceType == tgi.Type && r.ResourceGroup == tgi.Group && r.Instance == tgi.Instance;
 
             IResourceIndexEntry rie = null;
-            brobx = null;
+            propx = null;
             // Packages are searched in order and the first match wins. The loop stops even when
-            // that resource is empty, which leaves brobx null and shows "Not found" without trying
+            // that resource is empty, which leaves propx null and shows "Not found" without trying
             // later packages.
             foreach (s4pi.Package.Package pkg in selectedCPacks1)
             {
                 if (pkg != null)
                 {
-                    rie = pkg.Find(match_brobx);
+                    rie = pkg.Find(match_propx);
                     if (rie != null)
                     {
                         Stream s = pkg.GetResource(rie);
@@ -207,13 +207,13 @@ namespace TS4SoundTool
                         {
                             s.Position = 0;
                             BinaryReader reader = new BinaryReader(s);
-                            brobx = new BROBX(reader);
+                            propx = new PROPX(reader);
                             // The entry keeps the suffixed name and its instance so that a later
                             // save can locate it again.
-                            brobx.name = hashName;
-                            brobx.instance = tgi.Instance;
-                            brobx.audioType = audioType;
-                            brobx.hasChanges = false;
+                            propx.name = hashName;
+                            propx.instance = tgi.Instance;
+                            propx.audioType = audioType;
+                            propx.hasChanges = false;
                         }
                         break;
                     }
@@ -222,27 +222,27 @@ namespace TS4SoundTool
 
             dgAUD.Rows.Clear();
             dgAUD.Refresh();
-            if (brobx != null)
+            if (propx != null)
             {
                 btnClone.Enabled = true;
 
-                txtParentKey.Text = brobx.parentKey.ToString("X16");
-                txtGain.Text = brobx.gain.ToString();
+                txtParentKey.Text = propx.parentKey.ToString("X16");
+                txtGain.Text = propx.gain.ToString();
 
-                if (brobx.sampleSize > 0)
+                if (propx.sampleSize > 0)
                 {
-                    for (int i = 0; i < brobx.sampleSize; i++)
+                    for (int i = 0; i < propx.sampleSize; i++)
                     {
                         string audioName = string.Empty;
                         // Samples without a mapped name get null, and the name cell is left blank.
-                        audNameMap.TryGetValue(brobx.samples[i], out audioName);
-                        dgAUD.Rows.Add(brobx.samples[i].ToString("X16"), audioName, "Play", "Save As", "Info");
+                        audNameMap.TryGetValue(propx.samples[i], out audioName);
+                        dgAUD.Rows.Add(propx.samples[i].ToString("X16"), audioName, "Play", "Save As", "Info");
                     }
 
                     // The looping flag is taken from the first sample only and applied to the
                     // whole entry. It is bit 0x20 of the fifth header byte. It is only ever set to
                     // 1 here and is never cleared.
-                    Predicate<IResourceIndexEntry> match_snr = r => r.ResourceType == 0x01A527DB && r.ResourceGroup == 0x001407EC && r.Instance == brobx.samples[0];
+                    Predicate<IResourceIndexEntry> match_snr = r => r.ResourceType == 0x01A527DB && r.ResourceGroup == 0x001407EC && r.Instance == propx.samples[0];
 
                     IResourceIndexEntry rie2 = null;
                     Stream s2 = null;
@@ -261,14 +261,14 @@ namespace TS4SoundTool
                                 reader.ReadBytes(2);
                                 byte flags = reader.ReadByte(); // looping flags 32
                                 if ((flags & 0x20) != 0)
-                                    brobx.isLooped = 1;
+                                    propx.isLooped = 1;
                                 break;
                             }
                         }
                     }
 
                     // Temp files are created per sample before play or export can use them.
-                    CreateTempFiles(brobx.sampleSize);
+                    CreateTempFiles(propx.sampleSize);
                     btnSaveAll.Enabled = true;
                     btnExportAll.Enabled = true;
                 }
@@ -295,16 +295,16 @@ namespace TS4SoundTool
         /// Writes the current entry back into the edited package only when a package and hash are
         /// shown and the entry has unsaved changes. The grid is the source of truth for sample IDs.
         /// </summary>
-        private void SaveBROBXtoPackage()
+        private void SavePROPXtoPackage()
         {
-            if (!string.IsNullOrEmpty(txtPackage.Text) && !string.IsNullOrEmpty(txtHash.Text) && brobx != null && brobx.hasChanges)
+            if (!string.IsNullOrEmpty(txtPackage.Text) && !string.IsNullOrEmpty(txtHash.Text) && propx != null && propx.hasChanges)
             {
-                TGI tgi = new TGI(0xFD04E3BE, 0x00000000, brobx.instance);
-                Predicate<IResourceIndexEntry> match_brobx = r => r.ResourceType == tgi.Type && r.ResourceGroup == tgi.Group && r.Instance == tgi.Instance;
+                TGI tgi = new TGI(0xFD04E3BE, 0x00000000, propx.instance);
+                Predicate<IResourceIndexEntry> match_propx = r => r.ResourceType == tgi.Type && r.ResourceGroup == tgi.Group && r.Instance == tgi.Instance;
 
                 // Looks only in the package being edited, not in selectedCPacks1. An entry that is
                 // missing there is not saved at all.
-                IResourceIndexEntry rie = package.Find(match_brobx);
+                IResourceIndexEntry rie = package.Find(match_propx);
                 if (rie != null)
                 {
                     // An entry whose grid has been emptied is removed from the package rather than
@@ -317,30 +317,30 @@ namespace TS4SoundTool
                     {
                         // The sample list is rebuilt from the grid rows, so removing or reordering
                         // rows changes the saved entry.
-                        brobx.sampleSize = dgAUD.Rows.Count;
-                        brobx.samples = new ulong[brobx.sampleSize];
-                        for (int i = 0; i < brobx.sampleSize; i++)
+                        propx.sampleSize = dgAUD.Rows.Count;
+                        propx.samples = new ulong[propx.sampleSize];
+                        for (int i = 0; i < propx.sampleSize; i++)
                         {
                             // Grid cells hold instances written as X16 hex with no "0x" prefix. A
                             // cell that isn't plain hex throws here and stops the save.
                             ulong value = ulong.Parse(dgAUD.Rows[i].Cells[0].Value.ToString(), NumberStyles.HexNumber, CultureInfo.CurrentCulture);
-                            brobx.samples[i] = value;
+                            propx.samples[i] = value;
                         }
 
                         // An unparsable gain leaves the previously loaded gain unchanged.
                         if (float.TryParse(txtGain.Text, out float value1))
-                            brobx.gain = value1;
+                            propx.gain = value1;
 
                         MemoryStream outStream = new MemoryStream();
                         BinaryWriter writer = new BinaryWriter(outStream);
-                        brobx.WriteFile(writer);
+                        propx.WriteFile(writer);
                         package.ReplaceResource(rie, new Resource(0, outStream));
                     }
                 }
             }
         }
 
-        private void ClearBROBX()
+        private void ClearPROPX()
         {
             txtHash.Text = string.Empty;
             txtHash.ForeColor = Color.Black;
@@ -369,14 +369,14 @@ namespace TS4SoundTool
                     {
                         // A decoded WAV is reused once its sInstance is set. Modal music is always
                         // decoded again because the chosen channel can differ on each play.
-                        if (string.IsNullOrEmpty(destinationFiles[index.Value].sInstance) || brobx.audioType == AudioType.MusicModal)
+                        if (string.IsNullOrEmpty(destinationFiles[index.Value].sInstance) || propx.audioType == AudioType.MusicModal)
                         {
                             // Transcode to wav
                             int? channel = null;
                             // The channel prompt appears only for modal music whose sample flags
                             // lack bit 0x20. The channel ranges from 0 to 7 and defaults to 6.
                             // Cancel returns without playing.
-                            if (brobx.audioType == AudioType.MusicModal && (sourceFiles[index.Value].Reserved & 0x20) == 0)
+                            if (propx.audioType == AudioType.MusicModal && (sourceFiles[index.Value].Reserved & 0x20) == 0)
                             {
                                 Form promptChannel = new Form()
                                 {
@@ -417,9 +417,9 @@ namespace TS4SoundTool
                         string filename = destinationFiles[index.Value].tempFileName;
 
                         // Play
-                        if (brobx.audioType == AudioType.MusicStation ||
-                            brobx.audioType == AudioType.MusicModal ||
-                            brobx.audioType == AudioType.MusicInstrument)
+                        if (propx.audioType == AudioType.MusicStation ||
+                            propx.audioType == AudioType.MusicModal ||
+                            propx.audioType == AudioType.MusicInstrument)
                         {
                             try
                             {
@@ -526,7 +526,7 @@ namespace TS4SoundTool
                                     int? channel = null;
                                     // On export, modal music always asks for a channel, unlike
                                     // playback, which asks only when flag bit 0x20 is clear.
-                                    if(brobx.audioType == AudioType.MusicModal)
+                                    if(propx.audioType == AudioType.MusicModal)
                                     {
                                         Form promptChannel = new Form()
                                         {

@@ -129,7 +129,7 @@ namespace TS4SoundTool {
 						else if (val.IndexOf(@"\Audio\Stings\", StringComparison.CurrentCultureIgnoreCase) >= 0 || val.IndexOf(@"\Audio\Music\stings", StringComparison.CurrentCultureIgnoreCase) >= 0) AudioStings.Add(Path.GetFileNameWithoutExtension(val));
 						else if (val.IndexOf(@"\Audio\Music\stereo\", StringComparison.CurrentCultureIgnoreCase) >= 0) {
 							string v = Path.GetFileNameWithoutExtension(val);
-							// Station names are stored under their FNV64 hash so a BROBX parentKey
+							// Station names are stored under their FNV64 hash so a PROPX parentKey
 							// can be mapped back to a name later.
 							ulong vHash = FNVhash.FNV64(v);
 							if (!stationNameMap.ContainsKey(vHash)) stationNameMap.Add(vHash, v);
@@ -186,7 +186,7 @@ namespace TS4SoundTool {
 				AudioSFX_comboBox.SelectedItem = null;
 				Ambience_ComboBox.SelectedItem = null;
 				UISounds_ComboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.AudioBumper);
+				LoadPROPX(name, AudioType.AudioBumper);
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace TS4SoundTool {
 				AudioSFX_comboBox.SelectedItem = null;
 				Ambience_ComboBox.SelectedItem = null;
 				UISounds_ComboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.AudioSting);
+				LoadPROPX(name, AudioType.AudioSting);
 			}
 		}
 
@@ -208,7 +208,7 @@ namespace TS4SoundTool {
 				AudioSting_comboBox.SelectedItem = null;
 				Ambience_ComboBox.SelectedItem = null;
 				UISounds_ComboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.AudioSFX);
+				LoadPROPX(name, AudioType.AudioSFX);
 			}
 		}
 
@@ -289,7 +289,7 @@ namespace TS4SoundTool {
 			if (name is not null) {
 				MusicData_comboBox.SelectedItem = null;
 				ModalMusic_comboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.MusicInstrument);
+				LoadPROPX(name, AudioType.MusicInstrument);
 			}
 		}
 
@@ -334,7 +334,7 @@ namespace TS4SoundTool {
 			if (name is not null) {
 				ModalMusic_comboBox.SelectedItem = null;
 				MusicClip_comboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.MusicStation);
+				LoadPROPX(name, AudioType.MusicStation);
 			}
 		}
 
@@ -390,9 +390,9 @@ namespace TS4SoundTool {
 							if (s.Length > 0) {
 								s.Position = 0;
 								System.IO.BinaryReader br = new System.IO.BinaryReader(s);
-								brobx = new BROBX(br);
+								propx = new PROPX(br);
 								string sound = string.Empty;
-								if (modalNameMap.TryGetValue(brobx.parentKey, out sound)) {
+								if (modalNameMap.TryGetValue(propx.parentKey, out sound)) {
 									// For sound "foo", pack key "BG" and instance 0x1A, the
 									// display name is "foo_BG_000000000000001A".
 									ModalMusic.Add(sound + "_" + allPackKeys[i] + "_" + vm.Instance.ToString("X16"));
@@ -403,7 +403,7 @@ namespace TS4SoundTool {
 								}
 								// Records instances whose parent is a station but which are not
 								// stations themselves.
-								if (stationNameMap.TryGetValue(brobx.parentKey, out sound) && !stationNameMap.ContainsKey(vm.Instance)) parentMap.Add(vm.Instance, brobx.parentKey);
+								if (stationNameMap.TryGetValue(propx.parentKey, out sound) && !stationNameMap.ContainsKey(vm.Instance)) parentMap.Add(vm.Instance, propx.parentKey);
 							}
 						}
 					}
@@ -456,7 +456,7 @@ namespace TS4SoundTool {
 			if (name is not null) {
 				MusicData_comboBox.SelectedItem = null;
 				MusicClip_comboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.MusicModal);
+				LoadPROPX(name, AudioType.MusicModal);
 			}
 		}
 
@@ -501,7 +501,7 @@ namespace TS4SoundTool {
 				AudioSting_comboBox.SelectedItem = null;
 				AudioSFX_comboBox.SelectedItem = null;
 				UISounds_ComboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.Ambience);
+				LoadPROPX(name, AudioType.Ambience);
 			}
 		}
 
@@ -515,7 +515,7 @@ namespace TS4SoundTool {
 
 		private void tabControl1_SelectedIndexChanged(object sender, EventArgs e) {
 			ResetResources();
-			ClearBROBX();
+			ClearPROPX();
 		}
 
 		private void LoadUISounds(Package[] packs) {
@@ -562,7 +562,7 @@ namespace TS4SoundTool {
 				AudioSting_comboBox.SelectedItem = null;
 				AudioSFX_comboBox.SelectedItem = null;
 				Ambience_ComboBox.SelectedItem = null;
-				LoadBROBX(name, AudioType.UISound);
+				LoadPROPX(name, AudioType.UISound);
 			}
 		}
 

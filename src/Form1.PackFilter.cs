@@ -90,9 +90,9 @@ namespace TS4SoundTool
             LoadAmbience(selectedCPacks0);
             LoadUISounds(selectedCPacks0);
 
-            // LoadModalMusicMappings leaves the last music instance it read in brobx.
-            brobx = null;
-            ClearBROBX();
+            // LoadModalMusicMappings leaves the last music instance it read in propx.
+            propx = null;
+            ClearPROPX();
         }
 
         /// <summary>

@@ -21,20 +21,20 @@ namespace TS4SoundTool
                 packageIsNew = true;
                 selectedCPacks1[0] = package;
                 nameMap = new Dictionary<ulong, string>();
-                // SaveBROBXtoPackage saves only while txtPackage shows something.
+                // SavePROPXtoPackage saves only while txtPackage shows something.
                 txtPackage.Text = "(new package)";
                 EnablePackageButtons(true);
             }
 
             MemoryStream entry = new MemoryStream();
-            brobx.WriteFile(new BinaryWriter(entry));
+            propx.WriteFile(new BinaryWriter(entry));
             entry.Position = 0;
-            // An entry already in the package is kept; SaveBROBXtoPackage updates it.
-            package.AddResource(new TGIBlock(0, null, 0xFD04E3BE, 0x00000000, brobx.instance), entry, true);
+            // An entry already in the package is kept; SavePROPXtoPackage updates it.
+            package.AddResource(new TGIBlock(0, null, 0xFD04E3BE, 0x00000000, propx.instance), entry, true);
 
             // The map layout btnPackage_Click reads: a header, a count, then per name its id,
             // length and characters. The "AudioType" entry carries the category in its id.
-            nameMap[brobx.instance] = brobx.name;
+            nameMap[propx.instance] = propx.name;
             MemoryStream map = new MemoryStream();
             BinaryWriter writer = new BinaryWriter(map);
             writer.Write(0u);
@@ -45,12 +45,12 @@ namespace TS4SoundTool
                 writer.Write(item.Value.Length);
                 writer.Write(item.Value.ToCharArray());
             }
-            writer.Write((ulong)brobx.audioType);
+            writer.Write((ulong)propx.audioType);
             writer.Write("AudioType".Length);
             writer.Write("AudioType".ToCharArray());
             map.Position = 0;
             if (rieNameMap == null)
-                rieNameMap = package.AddResource(new TGIBlock(0, null, 0x0166038C, 0x00000000, brobx.instance), map, true);
+                rieNameMap = package.AddResource(new TGIBlock(0, null, 0x0166038C, 0x00000000, propx.instance), map, true);
             else
                 package.ReplaceResource(rieNameMap, new Resource(0, map));
         }
@@ -61,7 +61,7 @@ namespace TS4SoundTool
         /// </summary>
         private void btnSavePackage_Click(object sender, EventArgs e)
         {
-            SaveBROBXtoPackage();
+            SavePROPXtoPackage();
             if (packageIsNew)
             {
                 SaveFileDialog sfd = new SaveFileDialog();

@@ -10,12 +10,12 @@ namespace TS4SoundTool
     {
         /// <summary>
         /// Shows the entry in a property grid. Afterwards the entry counts as changed, and the
-        /// gain and parent key boxes show its values again, since SaveBROBXtoPackage takes the
+        /// gain and parent key boxes show its values again, since SavePROPXtoPackage takes the
         /// gain from txtGain.
         /// </summary>
         private void btnPropertyGrid_Click(object sender, EventArgs e)
         {
-            if (brobx == null)
+            if (propx == null)
                 return;
 
             Form propertyForm = new Form()
@@ -25,19 +25,19 @@ namespace TS4SoundTool
                 Text = "Audio Configuration Properties",
                 StartPosition = FormStartPosition.CenterParent
             };
-            PropertyGrid grid = new PropertyGrid() { Dock = DockStyle.Fill, SelectedObject = brobx };
+            PropertyGrid grid = new PropertyGrid() { Dock = DockStyle.Fill, SelectedObject = propx };
             Button close = new Button() { Text = "Close", Dock = DockStyle.Bottom, DialogResult = DialogResult.OK };
             propertyForm.Controls.Add(grid);
             propertyForm.Controls.Add(close);
             propertyForm.CancelButton = close;
-            Dictionary<BROBX.ConfigurationEntry, object> before = brobx.properties.ToDictionary(entry => entry, entry => entry.value);
+            Dictionary<PROPX.ConfigurationEntry, object> before = propx.properties.ToDictionary(entry => entry, entry => entry.value);
             propertyForm.ShowDialog(this);
             propertyForm.Dispose();
 
             // Mono's property grid stores text typed into an object property as text, without
             // its converter; WriteDataType needs the boxed type of the entry's dataType. Text
             // that cannot be read so is refused, and the entry keeps its value from before.
-            foreach (BROBX.ConfigurationEntry entry in brobx.properties)
+            foreach (PROPX.ConfigurationEntry entry in propx.properties)
             {
                 if (entry.value is string text)
                 {
@@ -53,9 +53,9 @@ namespace TS4SoundTool
                     }
                 }
             }
-            brobx.hasChanges = true;
-            txtGain.Text = brobx.gain.ToString();
-            txtParentKey.Text = brobx.parentKey.ToString("X16");
+            propx.hasChanges = true;
+            txtGain.Text = propx.gain.ToString();
+            txtParentKey.Text = propx.parentKey.ToString("X16");
         }
     }
 }

@@ -167,7 +167,7 @@ namespace TS4SoundTool
 
                 // Only a selection of exactly eight files can become one modal track. Any other
                 // selection is imported file by file.
-                if (brobx.audioType == AudioType.MusicModal && openFileDialog1.FileNames.Length == 8)
+                if (propx.audioType == AudioType.MusicModal && openFileDialog1.FileNames.Length == 8)
                 {
                     int mp3Count = 0;
 
@@ -255,7 +255,7 @@ namespace TS4SoundTool
                 previousExtension = 27600859u;
             }
 
-            switch(brobx.audioType)
+            switch(propx.audioType)
             {
                 case AudioType.MusicStation:
                     // For station music the grid shows the bare file name, and the instance is
@@ -485,7 +485,7 @@ namespace TS4SoundTool
                         }
 
                         // The loop flag has to be set before WriteFile serialises the sound.
-                        aud.isLooped = brobx.isLooped;
+                        aud.isLooped = propx.isLooped;
 
                         aud.WriteFile(FileSNR, null, false);
                         
@@ -638,7 +638,7 @@ namespace TS4SoundTool
 
                         }
 
-                        aud.isLooped = brobx.isLooped;
+                        aud.isLooped = propx.isLooped;
 
                         // The two streams are stored under different types with the same group and
                         // instance: FileSNR under 32437818u and FileSNS under 27600859u.
@@ -675,7 +675,7 @@ namespace TS4SoundTool
                     if (resource != null) resource.Compressed = 23106;
                 }
 
-                brobx.hasChanges = true;
+                propx.hasChanges = true;
 
             }
 
@@ -692,7 +692,7 @@ namespace TS4SoundTool
             foreach(DataGridViewRow r in dgAUD.SelectedRows)
             {
                 dgAUD.Rows.RemoveAt(r.Index);
-                brobx.hasChanges = true;
+                propx.hasChanges = true;
 
             }
             dgAUD.Refresh();
@@ -746,7 +746,7 @@ namespace TS4SoundTool
         {
             dgAUD.Rows.Clear();
             dgAUD.Refresh();
-            brobx.hasChanges = true;
+            propx.hasChanges = true;
         }
 
         /// <summary>

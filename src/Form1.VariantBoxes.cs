@@ -6,7 +6,7 @@ namespace TS4SoundTool
 {
     public partial class Form1 : Form
     {
-        // Each variant box lists the name suffixes that LoadBROBX appends, in the order the name
+        // Each variant box lists the name suffixes that LoadPROPX appends, in the order the name
         // map reader lists them. Entry 0 adds no suffix. With a string array as DataSource,
         // SelectedValue is the chosen suffix itself.
         private void SetupVoiceTypes()
@@ -40,9 +40,9 @@ namespace TS4SoundTool
         /// </summary>
         private void ResetResources()
         {
-            SaveBROBXtoPackage();
-            // Dropped so that the next LoadBROBX does not save it against the emptied grid.
-            brobx = null;
+            SavePROPXtoPackage();
+            // Dropped so that the next LoadPROPX does not save it against the emptied grid.
+            propx = null;
             foreach (ComboBox box in new ComboBox[] { SoundEvent_comboBox, MusicData_comboBox, ModalMusic_comboBox, MusicClip_comboBox,
                 AudioBumper_comboBox, AudioSting_comboBox, AudioSFX_comboBox, Ambience_ComboBox, UISounds_ComboBox })
             {

@@ -29,7 +29,7 @@ namespace TS4SoundTool {
         bool packageIsNew;
         string[] allPackKeys;
 
-        BROBX brobx;
+        PROPX propx;
         // Contains the intermediate tables of the UI
         DATA data;
         DATA.TableInfo tableInfo0, tableInfo1, tableInfo2, tableInfo3, tableInfo4, tableInfo5;

@@ -62,7 +62,7 @@ namespace TS4SoundTool
         public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
         {
             string text = value as string;
-            BROBX.ConfigurationEntry entry = context?.Instance as BROBX.ConfigurationEntry;
+            PROPX.ConfigurationEntry entry = context?.Instance as PROPX.ConfigurationEntry;
             if (text == null || entry == null)
                 return base.ConvertFrom(context, culture, value);
 
@@ -72,16 +72,16 @@ namespace TS4SoundTool
         /// <summary>
         /// Reads text into the boxed type of the entry's dataType.
         /// </summary>
-        public static object Parse(BROBX.ConfigurationEntry entry, string text, CultureInfo culture)
+        public static object Parse(PROPX.ConfigurationEntry entry, string text, CultureInfo culture)
         {
             switch (entry.dataType)
             {
-                case BROBX.eDataType.CEDT_BOOL: return byte.Parse(text, culture);
-                case BROBX.eDataType.CEDT_UINT32: return uint.Parse(text, culture);
-                case BROBX.eDataType.CEDT_UINT64: return ulong.Parse(text, culture);
-                case BROBX.eDataType.CEDT_FLOAT: return float.Parse(text, culture);
-                case BROBX.eDataType.CEDT_STRING: return text.ToCharArray();
-                case BROBX.eDataType.CEDT_LONG_SET:
+                case PROPX.eDataType.CEDT_BOOL: return byte.Parse(text, culture);
+                case PROPX.eDataType.CEDT_UINT32: return uint.Parse(text, culture);
+                case PROPX.eDataType.CEDT_UINT64: return ulong.Parse(text, culture);
+                case PROPX.eDataType.CEDT_FLOAT: return float.Parse(text, culture);
+                case PROPX.eDataType.CEDT_STRING: return text.ToCharArray();
+                case PROPX.eDataType.CEDT_LONG_SET:
                     return text.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => Convert.ToUInt64(x, 16)).ToArray();
                 default: throw new NotSupportedException($"A {entry.dataType} value cannot be typed in.");
             }
@@ -95,14 +95,14 @@ namespace TS4SoundTool
                 return new string(chars);
             if (value is ulong[] longs)
                 return string.Join(" ", longs.Select(x => x.ToString("X16")));
-            if (value is BROBX.ResponseCurveData[] curve)
+            if (value is PROPX.ResponseCurveData[] curve)
                 return $"({curve.Length} points)";
             return Convert.ToString(value, culture);
         }
     }
 
     /// <summary>
-    /// Edits BROBX.properties, adding, changing and removing entries.
+    /// Edits PROPX.properties, adding, changing and removing entries.
     /// </summary>
     public class MyCollectionEditor : CollectionEditor
     {

@@ -73,7 +73,7 @@ namespace TS4SoundTool.Tests
             Form1 form = App.Start();
             form.Get<ComboBox>(box).SelectedItem = name;
 
-            BROBX entry = form.Get<BROBX>("brobx");
+            PROPX entry = form.Get<PROPX>("propx");
             Assert.NotNull(entry);
             DataGridView grid = form.Get<DataGridView>("dgAUD");
             Assert.Equal(entry.sampleSize, grid.Rows.Count);

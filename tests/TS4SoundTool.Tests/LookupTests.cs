@@ -17,7 +17,7 @@ namespace TS4SoundTool.Tests
             });
             form.Press("btnLookup_Click");
 
-            Assert.Equal(0xABCD0001UL, form.Get<BROBX>("brobx").instance);
+            Assert.Equal(0xABCD0001UL, form.Get<PROPX>("propx").instance);
             Assert.Equal("00000000ABCD0001", form.Get<TextBox>("txtHash").Text);
             Assert.Equal(1, form.Get<DataGridView>("dgAUD").Rows.Count);
         }
@@ -46,7 +46,7 @@ namespace TS4SoundTool.Tests
             form.Press("btnLookup_Click");
 
             Assert.Equal(2, refused);
-            Assert.Null(form.Get<BROBX>("brobx"));
+            Assert.Null(form.Get<PROPX>("propx"));
         }
 
         [Fact]
@@ -55,7 +55,7 @@ namespace TS4SoundTool.Tests
             Form1 form = App.Start();
             form.Press("btnMaster_Click");
 
-            BROBX entry = form.Get<BROBX>("brobx");
+            PROPX entry = form.Get<PROPX>("propx");
             Assert.Equal(5793050233041862171UL, entry.instance);
             Assert.Equal(AudioType.MusicModal, entry.audioType);
             Assert.Equal(entry.sampleSize, form.Get<DataGridView>("dgAUD").Rows.Count);

@@ -51,11 +51,11 @@ namespace TS4SoundTool.Tests
             return file;
         }
 
-        static BROBX Entry(string file, ulong instance)
+        static PROPX Entry(string file, ulong instance)
         {
             Package package = Package.OpenPackage(0, file, false);
             IResourceIndexEntry rie = package.Find(r => r.ResourceType == 0xFD04E3BE && r.Instance == instance);
-            return rie == null ? null : new BROBX(new BinaryReader(package.GetResource(rie)));
+            return rie == null ? null : new PROPX(new BinaryReader(package.GetResource(rie)));
         }
 
         static void Add(Form1 form, string file)
@@ -110,13 +110,13 @@ namespace TS4SoundTool.Tests
             form.Press("btnClone_Click");
             string bumper = Save(form);
             Open(form, voices);
-            Assert.Equal(FNVhash.FNV64("vo_laugh_fa"), form.Get<BROBX>("brobx").instance);
+            Assert.Equal(FNVhash.FNV64("vo_laugh_fa"), form.Get<PROPX>("propx").instance);
             // The voice type of the first package's event is not added to the second's names.
             Open(form, bumper);
 
             Assert.Equal(2, form.Get<TabControl>("tabControl1").SelectedIndex);
             Assert.Equal(new[] { "bumper_news" }, form.Items("AudioBumper_comboBox"));
-            Assert.Equal(FNVhash.FNV64("bumper_news"), form.Get<BROBX>("brobx").instance);
+            Assert.Equal(FNVhash.FNV64("bumper_news"), form.Get<PROPX>("propx").instance);
 
             // A modal name is read as the instance it carries, also from a package.
             form.Press("btnCancel_Click");
@@ -124,7 +124,7 @@ namespace TS4SoundTool.Tests
             form.Press("btnClone_Click");
             Reopen(form);
             Assert.Equal(1, form.Get<TabControl>("tabControl1").SelectedIndex);
-            Assert.Equal(0xABCD0001UL, form.Get<BROBX>("brobx").instance);
+            Assert.Equal(0xABCD0001UL, form.Get<PROPX>("propx").instance);
         }
 
         [Fact]
@@ -148,7 +148,7 @@ namespace TS4SoundTool.Tests
             Open(form, wav);
             form.Press("btnSavePackage_Click");
 
-            BROBX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
+            PROPX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
             Assert.Equal(0.5f, saved.gain);
             Assert.Equal(1, saved.sampleSize);
         }
@@ -257,7 +257,7 @@ namespace TS4SoundTool.Tests
             SelectRow(form, 0);
             form.Press("btnDelete_Click");
             Assert.Equal(kept, Instance(form, 0));
-            Assert.True(form.Get<BROBX>("brobx").hasChanges);
+            Assert.True(form.Get<PROPX>("propx").hasChanges);
 
             form.Press("btnDeleteAll_Click");
             Assert.Equal(0, form.Get<DataGridView>("dgAUD").Rows.Count);
@@ -294,12 +294,12 @@ namespace TS4SoundTool.Tests
             string file = Reopen(form);
             App.Answer("Audio Configuration Properties", f =>
             {
-                BROBX entry = (BROBX)f.Controls.OfType<PropertyGrid>().Single().SelectedObject;
+                PROPX entry = (PROPX)f.Controls.OfType<PropertyGrid>().Single().SelectedObject;
                 PropertyDescriptor parentKey = TypeDescriptor.GetProperties(entry)["parentKey"];
                 parentKey.SetValue(entry, parentKey.Converter.ConvertFromString("0x00000000DEADBEEF"));
                 // Mono's grid sets typed text into the object-typed value as it is.
-                TypeDescriptor.GetProperties(typeof(BROBX.ConfigurationEntry))["value"].SetValue(entry.properties[0], "abc");
-                entry.properties.Add(new BROBX.ConfigurationEntry() { key = 0xBEEF, dataType = BROBX.eDataType.CEDT_FLOAT, value = "1.5" });
+                TypeDescriptor.GetProperties(typeof(PROPX.ConfigurationEntry))["value"].SetValue(entry.properties[0], "abc");
+                entry.properties.Add(new PROPX.ConfigurationEntry() { key = 0xBEEF, dataType = PROPX.eDataType.CEDT_FLOAT, value = "1.5" });
                 f.Press("Close");
                 // The UINT32 property's text is refused, and it keeps its value.
                 App.Answer("", m => m.Press("OK"));
@@ -308,7 +308,7 @@ namespace TS4SoundTool.Tests
             Assert.Equal("00000000DEADBEEF", form.Get<TextBox>("txtParentKey").Text);
             form.Press("btnSavePackage_Click");
 
-            BROBX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
+            PROPX saved = Entry(file, FNVhash.FNV64("vo_greet_fa"));
             Assert.Equal(0xDEADBEEFUL, saved.parentKey);
             Assert.Equal(7u, saved.properties[0].value);
             Assert.Equal(1.5f, saved.properties[1].value);
@@ -334,7 +334,7 @@ namespace TS4SoundTool.Tests
             form.Press("btnDelete_Click");
             form.Get<TabControl>("tabControl1").SelectedIndex = 1;
 
-            Assert.Null(form.Get<BROBX>("brobx"));
+            Assert.Null(form.Get<PROPX>("propx"));
             Assert.Equal(0, form.Get<DataGridView>("dgAUD").Rows.Count);
             Assert.Equal(string.Empty, form.Get<TextBox>("txtHash").Text);
             Assert.Equal(1, Entry(Save(form), FNVhash.FNV64("vo_greet_fa")).sampleSize);

@@ -12,7 +12,7 @@ namespace TS4SoundTool
     /// same order and with the same widths, because the format has no tags or offsets: any
     /// reordering shifts every later field.
     /// </summary>
-    public class BROBX
+    public class PROPX
     {
         public short version { get; set; }
         [TypeConverter(typeof(ULongToHexTypeConverter))]
@@ -206,7 +206,7 @@ namespace TS4SoundTool
         /// followed by that many fixed-layout entries. A zero count leaves the list null, except
         /// properties, which is always an empty list.
         /// </summary>
-        public BROBX(BinaryReader br)
+        public PROPX(BinaryReader br)
         {
             // Rewinds so a reader that was already used still parses from the first byte. The
             // record is assumed to begin at offset 0.
