@@ -32,15 +32,15 @@ namespace TS4SoundTool
 				this.packageIsNew = false;
 				// The array is built only once. Opening another package later replaces only slot
 				// 0.
-				if (this.selectedCPacks1 == null)
+				if (this.lookupCPacks == null)
 				{
 					// Slot 0 holds the opened package and the game packages start at slot 2. Slot
 					// 1 is not filled here. Lookups walk this array in order and skip nulls, so
 					// the opened package is searched before any game package.
-					this.selectedCPacks1 = new s4pi.Package.Package[this.allCPacks.Length + 2];
-					Array.Copy(this.allCPacks, 0, this.selectedCPacks1, 2, this.allCPacks.Length);
+					this.lookupCPacks = new s4pi.Package.Package[this.allCPacks.Length + 2];
+					Array.Copy(this.allCPacks, 0, this.lookupCPacks, 2, this.allCPacks.Length);
 				}
-				selectedCPacks1[0] = package;
+				lookupCPacks[0] = package;
 
 				Predicate<IResourceIndexEntry> match = r => r.ResourceType == 0x0166038C;
 
@@ -473,9 +473,9 @@ namespace TS4SoundTool
 			{
 				TGI tgiLookup0 = new TGI(0xFD04E3BE, 0x00000000, lookupIID);
 				Predicate<IResourceIndexEntry> lookup0 = r => r.ResourceType == tgiLookup0.Type && r.ResourceGroup == tgiLookup0.Group && r.Instance == tgiLookup0.Instance;
-				// selectedCPacks1 exists only after a package has been opened. The first package
+				// lookupCPacks exists only after a package has been opened. The first package
 				// containing the instance wins.
-				foreach (Package package in this.selectedCPacks1)
+				foreach (Package package in this.lookupCPacks)
 				{
 					if (package != null)
 					{
@@ -512,7 +512,7 @@ namespace TS4SoundTool
 			// The instance is fixed, and the same search order is used as for a typed lookup.
 			TGI tgiLookup4 = new TGI(0xFD04E3BE, 0x00000000, 5793050233041862171ul);
 			Predicate<IResourceIndexEntry> lookup4 = r => r.ResourceType == tgiLookup4.Type && r.ResourceGroup == tgiLookup4.Group && r.Instance == tgiLookup4.Instance;
-			foreach (Package package in this.selectedCPacks1)
+			foreach (Package package in this.lookupCPacks)
 			{
 				if (package != null)
 				{

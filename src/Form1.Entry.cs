@@ -195,7 +195,7 @@ namespace TS4SoundTool
             // Packages are searched in order and the first match wins. The loop stops even when
             // that resource is empty, which leaves propx null and shows "Not found" without trying
             // later packages.
-            foreach (s4pi.Package.Package pkg in selectedCPacks1)
+            foreach (s4pi.Package.Package pkg in lookupCPacks)
             {
                 if (pkg != null)
                 {
@@ -246,7 +246,7 @@ namespace TS4SoundTool
 
                     IResourceIndexEntry rie2 = null;
                     Stream s2 = null;
-                    foreach (s4pi.Package.Package pkg in selectedCPacks1)
+                    foreach (s4pi.Package.Package pkg in lookupCPacks)
                     {
                         if (pkg != null)
                         {
@@ -302,7 +302,7 @@ namespace TS4SoundTool
                 TGI tgi = new TGI(0xFD04E3BE, 0x00000000, propx.instance);
                 Predicate<IResourceIndexEntry> match_propx = r => r.ResourceType == tgi.Type && r.ResourceGroup == tgi.Group && r.Instance == tgi.Instance;
 
-                // Looks only in the package being edited, not in selectedCPacks1. An entry that is
+                // Looks only in the package being edited, not in lookupCPacks. An entry that is
                 // missing there is not saved at all.
                 IResourceIndexEntry rie = package.Find(match_propx);
                 if (rie != null)
@@ -470,7 +470,7 @@ namespace TS4SoundTool
                         }
                         uint resourceType = 0x01A527DB;
                         Predicate<IResourceIndexEntry> match_aud = r => r.ResourceType == resourceType && r.ResourceGroup == 0x001407EC && r.Instance == instance;
-                        foreach (s4pi.Package.Package pkg in selectedCPacks1)
+                        foreach (s4pi.Package.Package pkg in lookupCPacks)
                         {
                             if (pkg != null)
                             {
@@ -597,7 +597,7 @@ namespace TS4SoundTool
                         Predicate<IResourceIndexEntry> match_aud = r => r.ResourceType == resourceType && r.ResourceGroup == 0x001407EC && r.Instance == instance;
                         IResourceIndexEntry rie = null;
                         Stream s = null;
-                        foreach (s4pi.Package.Package pkg in selectedCPacks1)
+                        foreach (s4pi.Package.Package pkg in lookupCPacks)
                         {
                             if (pkg != null)
                             {
@@ -623,7 +623,7 @@ namespace TS4SoundTool
                         }
                         if (resourceType == 0x01EEF63A)
                         {
-                            foreach (s4pi.Package.Package pkg in selectedCPacks1)
+                            foreach (s4pi.Package.Package pkg in lookupCPacks)
                             {
                                 if (pkg != null)
                                 {

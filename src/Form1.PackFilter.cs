@@ -85,10 +85,10 @@ namespace TS4SoundTool
             // the stations that LoadCombinedTuning finds, so the order matters.
             SoundEvents = new HashSet<string>();
             LoadCombinedTuning(selectedSPacks);
-            LoadMusicData(selectedCPacks0);
-            LoadModalMusicMappings(selectedCPacks0);
-            LoadAmbience(selectedCPacks0);
-            LoadUISounds(selectedCPacks0);
+            LoadMusicData(selectedCPacks);
+            LoadModalMusicMappings(selectedCPacks);
+            LoadAmbience(selectedCPacks);
+            LoadUISounds(selectedCPacks);
 
             // LoadModalMusicMappings leaves the last music instance it read in propx.
             propx = null;
@@ -102,10 +102,10 @@ namespace TS4SoundTool
         private void SelectPacks(Package[] sPacks, params Package[][] cPacks)
         {
             selectedSPacks = sPacks;
-            selectedCPacks0 = cPacks.SelectMany(p => p).ToArray();
-            selectedCPacks1 = new Package[selectedCPacks0.Length + 2];
-            selectedCPacks1[0] = package;
-            Array.Copy(selectedCPacks0, 0, selectedCPacks1, 2, selectedCPacks0.Length);
+            selectedCPacks = cPacks.SelectMany(p => p).ToArray();
+            lookupCPacks = new Package[selectedCPacks.Length + 2];
+            lookupCPacks[0] = package;
+            Array.Copy(selectedCPacks, 0, lookupCPacks, 2, selectedCPacks.Length);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace TS4SoundTool
             {
                 package = Package.NewPackage(0);
                 packageIsNew = true;
-                selectedCPacks1[0] = package;
+                lookupCPacks[0] = package;
                 nameMap = new Dictionary<ulong, string>();
                 // SavePROPXtoPackage saves only while txtPackage shows something.
                 txtPackage.Text = "(new package)";
@@ -93,7 +93,7 @@ namespace TS4SoundTool
             rieNameMap = null;
             nameMap = new Dictionary<ulong, string>();
             EnablePackageButtons(false);
-            // Rebuilds selectedCPacks1 with an empty slot 0 and clears the shown entry.
+            // Rebuilds lookupCPacks with an empty slot 0 and clears the shown entry.
             PackFilter_comboBox_SelectedValueChanged(null, null);
         }
 

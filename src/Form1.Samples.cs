@@ -58,7 +58,7 @@ namespace TS4SoundTool
                     IResourceIndexEntry toExtract = null;
                     Stream stream = null;
 
-                    foreach (Package p1 in selectedCPacks1)
+                    foreach (Package p1 in lookupCPacks)
                     {
 
                         if (p1 != null)
@@ -99,7 +99,7 @@ namespace TS4SoundTool
                     if (resourceType == 32437818u)
                     {
 
-                        foreach (Package p1 in selectedCPacks1)
+                        foreach (Package p1 in lookupCPacks)
                         {
 
                             if (p1 != null)
@@ -296,7 +296,7 @@ namespace TS4SoundTool
             Predicate<IResourceIndexEntry> p = (r => r.ResourceType == tgi.Type & r.ResourceGroup == tgi.Group & r.Instance == tgi.Instance);
             IResourceIndexEntry searchResult = null;
 
-            foreach (Package p1 in selectedCPacks1)
+            foreach (Package p1 in lookupCPacks)
             {
 
                 if (p1 != null)
@@ -778,7 +778,7 @@ namespace TS4SoundTool
                     Predicate<IResourceIndexEntry> p = (r1 => r1.ResourceType == resourceType & r1.ResourceGroup == 1312748u & r1.Instance == instance1);
                     string userTitle;
 
-                    foreach (Package p1 in selectedCPacks1)
+                    foreach (Package p1 in lookupCPacks)
                     {
 
                         if (p1 != null)

@@ -20,7 +20,7 @@ namespace TS4SoundTool {
         // All game packages identified by sampling
         private Package[] allCPacks, allSPacks;
         // For selecting entries for display
-        private Package[] selectedCPacks0, selectedCPacks1, selectedSPacks;
+        private Package[] selectedCPacks, lookupCPacks, selectedSPacks;
 
         // Reference to the new or updated package
         Package package;

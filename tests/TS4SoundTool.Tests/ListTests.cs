@@ -39,7 +39,7 @@ namespace TS4SoundTool.Tests
             Assert.Contains("vo_cheer", pack);
             Assert.Contains("amb_ep01_beach", pack);
             Assert.DoesNotContain("vo_greet", pack);
-            Assert.Equal(2 + 2, form.Get<s4pi.Package.Package[]>("selectedCPacks1").Length);
+            Assert.Equal(2 + 2, form.Get<s4pi.Package.Package[]>("lookupCPacks").Length);
         }
 
         [Fact]

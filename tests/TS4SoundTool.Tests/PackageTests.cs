@@ -83,7 +83,7 @@ namespace TS4SoundTool.Tests
 
             Package package = form.Get<Package>("package");
             Assert.True(form.Get<bool>("packageIsNew"));
-            Assert.Same(package, form.Get<Package[]>("selectedCPacks1")[0]);
+            Assert.Same(package, form.Get<Package[]>("lookupCPacks")[0]);
             Assert.True(form.Get<Button>("btnSavePackage").Enabled);
             Assert.NotNull(package.Find(r => r.ResourceType == 0xFD04E3BE && r.Instance == FNVhash.FNV64("vo_greet_fa")));
             BinaryReader map = new BinaryReader(package.GetResource(package.Find(r => r.ResourceType == 0x0166038C)));
@@ -164,7 +164,7 @@ namespace TS4SoundTool.Tests
             form.Press("btnCancel_Click");
 
             Assert.Null(form.Get<Package>("package"));
-            Assert.Null(form.Get<Package[]>("selectedCPacks1")[0]);
+            Assert.Null(form.Get<Package[]>("lookupCPacks")[0]);
             Assert.Equal(string.Empty, form.Get<TextBox>("txtPackage").Text);
             Assert.False(form.Get<Button>("btnSavePackage").Enabled);
             Assert.Contains("vo_cheer", form.Items("SoundEvent_comboBox"));
