@@ -37,7 +37,7 @@ namespace TS4SoundTool
 					// Slot 0 holds the opened package and the game packages start at slot 2. Slot
 					// 1 is not filled here. Lookups walk this array in order and skip nulls, so
 					// the opened package is searched before any game package.
-					this.lookupCPacks = new s4pi.Package.Package[this.allCPacks.Length + 2];
+					this.lookupCPacks = new Package[this.allCPacks.Length + 2];
 					Array.Copy(this.allCPacks, 0, this.lookupCPacks, 2, this.allCPacks.Length);
 				}
 				lookupCPacks[0] = package;
@@ -446,7 +446,7 @@ namespace TS4SoundTool
 				// Base-16 parsing accepts up to 16 digits. Values with the top bit set come back
 				// negative, and the cast restores the bits: "FFFFFFFFFFFFFFFF" gives -1, which
 				// becomes 0xFFFFFFFFFFFFFFFF. Any parse error makes the ID invalid.
-				lookupIID = (System.UInt64)Convert.ToInt64(txtIID.Text, 16);
+				lookupIID = (ulong)Convert.ToInt64(txtIID.Text, 16);
 				// Rewrites the box as 16 uppercase digits, so "1a" becomes "000000000000001A".
 				// lookupIID is updated as a side effect of validating.
 				txtIID.Text = lookupIID.ToString("X16");

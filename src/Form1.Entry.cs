@@ -195,7 +195,7 @@ namespace TS4SoundTool
             // Packages are searched in order and the first match wins. The loop stops even when
             // that resource is empty, which leaves propx null and shows "Not found" without trying
             // later packages.
-            foreach (s4pi.Package.Package pkg in lookupCPacks)
+            foreach (Package pkg in lookupCPacks)
             {
                 if (pkg != null)
                 {
@@ -246,7 +246,7 @@ namespace TS4SoundTool
 
                     IResourceIndexEntry rie2 = null;
                     Stream s2 = null;
-                    foreach (s4pi.Package.Package pkg in lookupCPacks)
+                    foreach (Package pkg in lookupCPacks)
                     {
                         if (pkg != null)
                         {
@@ -427,7 +427,7 @@ namespace TS4SoundTool
                             }
                             catch (Exception ex)
                             {
-                                System.Windows.Forms.MessageBox.Show($"Error playing sound file {filename}{Environment.NewLine}{ex.Message}{Environment.NewLine}{ex.StackTrace}");
+                                MessageBox.Show($"Error playing sound file {filename}{Environment.NewLine}{ex.Message}{Environment.NewLine}{ex.StackTrace}");
                             }
                         }
                         else
@@ -439,7 +439,7 @@ namespace TS4SoundTool
                             }
                             catch (Exception ex)
                             {
-                                System.Windows.Forms.MessageBox.Show($"Error playing sound file {filename}{Environment.NewLine}{ex.Message}{Environment.NewLine}{ex.StackTrace}");
+                                MessageBox.Show($"Error playing sound file {filename}{Environment.NewLine}{ex.Message}{Environment.NewLine}{ex.StackTrace}");
                             }
                         }
                     }
@@ -470,7 +470,7 @@ namespace TS4SoundTool
                         }
                         uint resourceType = 0x01A527DB;
                         Predicate<IResourceIndexEntry> match_aud = r => r.ResourceType == resourceType && r.ResourceGroup == 0x001407EC && r.Instance == instance;
-                        foreach (s4pi.Package.Package pkg in lookupCPacks)
+                        foreach (Package pkg in lookupCPacks)
                         {
                             if (pkg != null)
                             {
@@ -597,7 +597,7 @@ namespace TS4SoundTool
                         Predicate<IResourceIndexEntry> match_aud = r => r.ResourceType == resourceType && r.ResourceGroup == 0x001407EC && r.Instance == instance;
                         IResourceIndexEntry rie = null;
                         Stream s = null;
-                        foreach (s4pi.Package.Package pkg in lookupCPacks)
+                        foreach (Package pkg in lookupCPacks)
                         {
                             if (pkg != null)
                             {
@@ -623,7 +623,7 @@ namespace TS4SoundTool
                         }
                         if (resourceType == 0x01EEF63A)
                         {
-                            foreach (s4pi.Package.Package pkg in lookupCPacks)
+                            foreach (Package pkg in lookupCPacks)
                             {
                                 if (pkg != null)
                                 {

@@ -35,7 +35,7 @@ namespace TS4SoundTool {
 				if (r is not null) {
 					Stream s = package.GetResource(r);
 					s.Position = 0;
-					System.IO.BinaryReader br = new System.IO.BinaryReader(s);
+					BinaryReader br = new BinaryReader(s);
 					data = new DATA(br);
 
 					tableInfo0 = data.mTable[0];
@@ -310,14 +310,14 @@ namespace TS4SoundTool {
 						musicKeys.Add(vr.Instance);
 						Stream s = package.GetResource(vr);
 						s.Position = 0;
-						System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+						XmlDocument doc = new XmlDocument();
 						// With no resolver, external DTDs and entities are not fetched while the
 						// resource loads.
 						doc.XmlResolver = null;
 						doc.Load(s);
 						// XPath names are case sensitive. This reads "Entry", while the modal
 						// loader reads "entry".
-						foreach (System.Xml.XmlNode o in doc.SelectNodes("//Entry")) {
+						foreach (XmlNode o in doc.SelectNodes("//Entry")) {
 							if (o != null && o.Attributes["Track"] != null) {
 								string track = o.Attributes["Track"].InnerText;
 								ulong trackHash = FNVhash.FNV64(track);
@@ -357,10 +357,10 @@ namespace TS4SoundTool {
 						modalKeys.Add(resource.Instance);
 						Stream s = package.GetResource(resource);
 						s.Position = 0;
-						System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+						XmlDocument doc = new XmlDocument();
 						doc.XmlResolver = null;
 						doc.Load(s);
-						foreach (System.Xml.XmlNode o in doc.SelectNodes("//entry")) {
+						foreach (XmlNode o in doc.SelectNodes("//entry")) {
 							if (o != null && o.Attributes["Sound"] != null) {
 								string track = o.Attributes["Sound"].InnerText;
 								ulong trackHash = FNVhash.FNV64(track);
@@ -389,7 +389,7 @@ namespace TS4SoundTool {
 							Stream s = package.GetResource(vm);
 							if (s.Length > 0) {
 								s.Position = 0;
-								System.IO.BinaryReader br = new System.IO.BinaryReader(s);
+								BinaryReader br = new BinaryReader(s);
 								propx = new PROPX(br);
 								string sound = string.Empty;
 								if (modalNameMap.TryGetValue(propx.parentKey, out sound)) {
@@ -474,10 +474,10 @@ namespace TS4SoundTool {
 						ambienceKeys.Add(vr.Instance);
 						Stream s = package.GetResource(vr);
 						s.Position = 0;
-						System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+						XmlDocument doc = new XmlDocument();
 						doc.XmlResolver = null;
 						doc.Load(s);
-						foreach (System.Xml.XmlNode o in doc.SelectNodes("//event")) {
+						foreach (XmlNode o in doc.SelectNodes("//event")) {
 							if (o != null && o.Attributes["name"] != null) {
 								string track = o.Attributes["name"].InnerText;
 								Ambience.Add(track);
@@ -535,7 +535,7 @@ namespace TS4SoundTool {
 						Stream s = package.GetResource(vr);
 						if (s.Length > 0) {
 							s.Position = 0;
-							System.IO.BinaryReader br = new System.IO.BinaryReader(s);
+							BinaryReader br = new BinaryReader(s);
 							ae = new AUEV(br);
 
 							// Reads items 1, 4, 7, ... below 2 * mGroupCount + 1. With mGroupCount

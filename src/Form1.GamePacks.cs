@@ -167,7 +167,7 @@ namespace TS4SoundTool
             // to the same file. Every client file found gets a package in allCPacks, even one no
             // branch below recognises. A file whose path matches no folder test keeps a null entry
             // in allPackKeys.
-            allCPacks = new s4pi.Package.Package[AllCPackFilesPath.Length];
+            allCPacks = new Package[AllCPackFilesPath.Length];
             allPackKeys = new string[AllCPackFilesPath.Length];
 
             // Items are appended, not cleared, so this method expects an empty combo box. "All"
@@ -181,7 +181,7 @@ namespace TS4SoundTool
             {
 
                 // The same call and argument are used for the simulation packages below.
-                s4pi.Package.Package currentPack = OpenPackage(AllCPackFilesPath[i], false);
+                Package currentPack = OpenPackage(AllCPackFilesPath[i], false);
 
                 allCPacks[i] = currentPack;
 
@@ -1309,7 +1309,7 @@ namespace TS4SoundTool
                 // Every simulation file found is opened. It is kept only if a branch below puts it
                 // in a slot. A file in an unrecognised folder, or whose name is neither the delta
                 // nor the full build 0, is stored nowhere.
-                s4pi.Package.Package currentPack = OpenPackage(AllSPackFilesPath[i], false);
+                Package currentPack = OpenPackage(AllSPackFilesPath[i], false);
 
                 // The base game simulation package is recognised by the \Data\Simulation\ folder,
                 // as the client one is by \Data\Client\.
@@ -1902,7 +1902,7 @@ namespace TS4SoundTool
 			// to SP18, then SP22, SP40, SP41, SP46, SP49 and SP52. Search order plays no part.
 			// Packs without a simulation package are skipped and leave no gap, so an index into
 			// allSPacks does not identify a pack. Unlike allCPacks, it has no parallel key array.
-			List<s4pi.Package.Package> tempSPackList = new List<s4pi.Package.Package>();
+			List<Package> tempSPackList = new List<Package>();
 
             // The base game leads the list when found. Without it, every pack entry moves up by
             // one.

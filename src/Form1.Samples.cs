@@ -10,6 +10,7 @@ using System.Globalization;
 using System.IO;
 using s4pi.Interfaces;
 using s4pi.Package;
+using Xmods.DataLib;
 
 namespace TS4SoundTool
 {
@@ -261,7 +262,7 @@ namespace TS4SoundTool
                     // For station music the grid shows the bare file name, and the instance is
                     // that name's FNV-64 hash, so renaming the file changes the key.
                     openFileName = Path.GetFileNameWithoutExtension(fi.Name);
-                    instance = Xmods.DataLib.FNVhash.FNV64(openFileName);
+                    instance = FNVhash.FNV64(openFileName);
                     break;
 
                 default:
@@ -282,16 +283,16 @@ namespace TS4SoundTool
                         // path. The hash and the grid label therefore depend on the folder as well
                         // as the name.
                         if (!ulong.TryParse(fi.Name.Substring(21, 16), NumberStyles.HexNumber, CultureInfo.CurrentCulture, out instance))
-                            instance = Xmods.DataLib.FNVhash.FNV64(openFileName);
+                            instance = FNVhash.FNV64(openFileName);
                     }
                     else
-                        instance = Xmods.DataLib.FNVhash.FNV64(openFileName);
+                        instance = FNVhash.FNV64(openFileName);
 
                     break;
             }
 
             string sInstance = instance.ToString("X16");
-            Xmods.DataLib.TGI tgi = new Xmods.DataLib.TGI(previousExtension, 0x001407ECu, instance);
+            TGI tgi = new TGI(previousExtension, 0x001407ECu, instance);
 
             Predicate<IResourceIndexEntry> p = (r => r.ResourceType == tgi.Type & r.ResourceGroup == tgi.Group & r.Instance == tgi.Instance);
             IResourceIndexEntry searchResult = null;
