@@ -3,11 +3,7 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Resources;
-using System.Linq;
 using s4pi.Interfaces;
-using s4pi.Package;
 using Xmods.DataLib;
 
 namespace TS4SoundTool

@@ -1,17 +1,13 @@
 using s4pi.Interfaces;
 using s4pi.Package;
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Media;
 using System.Text;
 using System.Windows.Forms;
 using Xmods.DataLib;
-using WMPLib;
 
 namespace TS4SoundTool
 {

@@ -2,14 +2,12 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Linq;
 using System.Xml;
 using WMPLib;
 using s4pi.Interfaces;
 using s4pi.Package;
 using Xmods.DataLib;
-using TS4SoundTool;
 
 namespace TS4SoundTool {
 	public partial class Form1 : System.Windows.Forms.Form {

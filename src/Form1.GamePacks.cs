@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using System.Xml.Serialization;
-using Microsoft.Win32;
-using s4pi.Interfaces;
 using s4pi.Package;
 
 namespace TS4SoundTool

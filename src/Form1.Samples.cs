@@ -1,10 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Drawing;
-
 using System.Linq;
 using System.Globalization;
 using System.IO;

@@ -1,17 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Windows.Forms;
 using System.Reflection;
-using System.Security.Cryptography;
-
-using System.Media;
 using s4pi.Package;
 using s4pi.Interfaces;
 using WMPLib;
-using System.CodeDom.Compiler;
-using Xmods.DataLib;
 
 namespace TS4SoundTool {
     public partial class Form1 : Form {
