@@ -376,9 +376,9 @@ namespace TS4SoundTool
             /// </summary>
             public void WriteFile(Stream s, Stream a, bool play)
             {
-                if (ResourceType == 27600859) //singleblocksound
+                if (ResourceType == 0x01A527DB) //singleblocksound
                     WriteSingleBlock(s, play);
-                else if (ResourceType == 32437818) //headerless
+                else if (ResourceType == 0x01EEF63A) //headerless
                 {
                     WriteHeaderless(s);
                     if (a != null)

@@ -49,8 +49,8 @@ namespace TS4SoundTool
                         instance = 0UL;
                     }
 
-                    uint resourceType = 27600859u;
-                    Predicate<IResourceIndexEntry> p = (r => r.ResourceType == resourceType & r.ResourceGroup == 1312748u & r.Instance == instance);
+                    uint resourceType = 0x01A527DB;
+                    Predicate<IResourceIndexEntry> p = (r => r.ResourceType == resourceType & r.ResourceGroup == 0x001407EC & r.Instance == instance);
 
                     IResourceIndexEntry toExtract = null;
                     Stream stream = null;
@@ -69,9 +69,9 @@ namespace TS4SoundTool
                                 stream = p1.GetResource(toExtract);
                                 stream.Position = 0L;
 
-                                // A 27600859u entry of 8 or 16 bytes is treated as a stub for a
+                                // A 0x01A527DB entry of 8 or 16 bytes is treated as a stub for a
                                 // split sound. Its Reserved value is kept and the audio is read
-                                // from the 32437818u entry. An entry of any other length is read
+                                // from the 0x01EEF63A entry. An entry of any other length is read
                                 // directly as the sound.
                                 if (stream.Length == 8L || stream.Length == 16L)
                                 {
@@ -82,7 +82,7 @@ namespace TS4SoundTool
 
 
 
-                                    resourceType = 32437818u;
+                                    resourceType = 0x01EEF63A;
                                     toExtract = null;
                                 }
 
@@ -93,7 +93,7 @@ namespace TS4SoundTool
                         }
                     }
 
-                    if (resourceType == 32437818u)
+                    if (resourceType == 0x01EEF63A)
                     {
 
                         foreach (Package p1 in lookupCPacks)
@@ -137,7 +137,7 @@ namespace TS4SoundTool
                         sourceFiles[RecordPosition].Instance = instance;
                         // In the split case Reserved was already copied from the stub, so it is
                         // only taken here for a directly stored sound.
-                        if(resourceType ==27600859u) sourceFiles[RecordPosition].Reserved = ResourceSNR.Reserved;
+                        if(resourceType ==0x01A527DB) sourceFiles[RecordPosition].Reserved = ResourceSNR.Reserved;
 
                     }
                 }
@@ -239,17 +239,17 @@ namespace TS4SoundTool
 
             Cursor.Current = Cursors.WaitCursor;
 
-            // Only .sns is imported as a split sound. Both .mp3 and .snr take the 27600859u route,
+            // Only .sns is imported as a split sound. Both .mp3 and .snr take the 0x01A527DB route,
             // and mp3 is encoded first.
             if (fi.Extension.Equals(".sns", StringComparison.InvariantCultureIgnoreCase))
             {
                 toConvertFormat = SoundFormat.sns;
-                previousExtension = 32437818u;
+                previousExtension = 0x01EEF63A;
             }
             else
             {
                 toConvertFormat = SoundFormat.snr;
-                previousExtension = 27600859u;
+                previousExtension = 0x01A527DB;
             }
 
             switch(propx.audioType)
@@ -493,7 +493,7 @@ namespace TS4SoundTool
                     // AddResource returns null when it adds nothing, so Compressed is only set on
                     // an entry that was actually added.
                     IResourceIndexEntry resource = package.AddResource(PackageTGI, FileSNR, true);
-                    if (resource != null) resource.Compressed = 23106;
+                    if (resource != null) resource.Compressed = 0x5A42;
 
                 }
                 else if (toConvertFormat == SoundFormat.sns)
@@ -638,22 +638,22 @@ namespace TS4SoundTool
                         aud.isLooped = propx.isLooped;
 
                         // The two streams are stored under different types with the same group and
-                        // instance: FileSNR under 32437818u and FileSNS under 27600859u.
+                        // instance: FileSNR under 0x01EEF63A and FileSNS under 0x01A527DB.
                         // CreateSourceFile and ExportAll rely on this pairing: they treat an 8 or
-                        // 16 byte 27600859u entry as pointing to its 32437818u twin.
+                        // 16 byte 0x01A527DB entry as pointing to its 0x01EEF63A twin.
                         aud.WriteFile(FileSNR, FileSNS, false);
 
                     }
 
                     FileSNR.Position = 0;
                     IResourceIndexEntry resource = package.AddResource(PackageTGI, FileSNR, true);
-                    if (resource != null) resource.Compressed = 23106;
+                    if (resource != null) resource.Compressed = 0x5A42;
 
-                    PackageTGI = new TGIBlock(0, null, 27600859u, tgi.Group, tgi.Instance);
+                    PackageTGI = new TGIBlock(0, null, 0x01A527DB, tgi.Group, tgi.Instance);
 
                     FileSNS.Position = 0;
                     resource = package.AddResource(PackageTGI, FileSNS, true);
-                    if (resource != null) resource.Compressed = 23106;
+                    if (resource != null) resource.Compressed = 0x5A42;
 
                 }
                 else
@@ -669,7 +669,7 @@ namespace TS4SoundTool
 
                     FileSNR.Position = 0;
                     IResourceIndexEntry resource = package.AddResource(PackageTGI, FileSNR, true);
-                    if (resource != null) resource.Compressed = 23106;
+                    if (resource != null) resource.Compressed = 0x5A42;
                 }
 
                 propx.hasChanges = true;
@@ -771,8 +771,8 @@ namespace TS4SoundTool
                         instance1 = 0UL;
                     }
 
-                    uint resourceType = 27600859u;
-                    Predicate<IResourceIndexEntry> p = (r1 => r1.ResourceType == resourceType & r1.ResourceGroup == 1312748u & r1.Instance == instance1);
+                    uint resourceType = 0x01A527DB;
+                    Predicate<IResourceIndexEntry> p = (r1 => r1.ResourceType == resourceType & r1.ResourceGroup == 0x001407EC & r1.Instance == instance1);
                     string userTitle;
 
                     foreach (Package p1 in lookupCPacks)
@@ -789,7 +789,7 @@ namespace TS4SoundTool
                                 Stream stream = p1.GetResource(searchResult);
 
                                 if (stream.Length == 8L || stream.Length == 16L)
-                                    resourceType = 32437818u;
+                                    resourceType = 0x01EEF63A;
 
                                 break;
                             }
@@ -808,7 +808,7 @@ namespace TS4SoundTool
 
                     switch (resourceType)
                     {
-                        case 32437818u:
+                        case 0x01EEF63A:
 
                             switch(TargetFormat)
                             {
