@@ -483,9 +483,9 @@ namespace TS4SoundTool
                                 }
                             }
                         }
-                        string nameHash = string.Empty;
-                        if (audNameMap.TryGetValue(instance, out nameHash))
-                            nameHash = "_" + nameHash;
+                        string nameSuffix = string.Empty;
+                        if (audNameMap.TryGetValue(instance, out nameSuffix))
+                            nameSuffix = "_" + nameSuffix;
 
                         if (resourceType == 0x01EEF63A)
                         {
@@ -493,13 +493,13 @@ namespace TS4SoundTool
                             // The default name has the form S4_type_group_instance, then "_" and
                             // the mapped name when one exists, then "%%+_AUD". An example is
                             // S4_01A527DB_001407EC_00000000000ABCDE_name%%+_AUD.
-                            saveFileDialog.FileName = "S4_01EEF63A_001407EC_" + value + nameHash + "%%+_AUD";
+                            saveFileDialog.FileName = "S4_01EEF63A_001407EC_" + value + nameSuffix + "%%+_AUD";
                             saveFileDialog.DefaultExt = "sns";
                         }
                         else
                         {
                             saveFileDialog.Filter = "MP3 files (*.mp3)|*.mp3|SNR files (*.snr)|*.snr|WAV files (*.wav)|*.wav";
-                            saveFileDialog.FileName = "S4_01A527DB_001407EC_" + value + nameHash + "%%+_AUD";
+                            saveFileDialog.FileName = "S4_01A527DB_001407EC_" + value + nameSuffix + "%%+_AUD";
                             saveFileDialog.DefaultExt = "snr";
                         }
 

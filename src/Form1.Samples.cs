@@ -76,9 +76,9 @@ namespace TS4SoundTool
                                 if (stream.Length == 8L || stream.Length == 16L)
                                 {
 
-                                    AUD ResourceSNS = new AUD(stream, resourceType, 1);
+                                    AUD stub = new AUD(stream, resourceType, 1);
 
-                                    sourceFiles[RecordPosition].Reserved = ResourceSNS.Reserved;
+                                    sourceFiles[RecordPosition].Reserved = stub.Reserved;
 
 
 
@@ -121,13 +121,13 @@ namespace TS4SoundTool
                     {
 
 
-                        AUD ResourceSNR = new AUD(stream, resourceType,1);
+                        AUD sound = new AUD(stream, resourceType,1);
 
                         // FileMode.Truncate needs the file to exist. Each slot gets its file from
                         // Path.GetTempFileName when ImportSound creates it.
                         using (FileStream FileStreamOut = new FileStream(MyTempFile.tempFileName, FileMode.Truncate, FileAccess.Write))
                         {
-                            ResourceSNR.WriteFile(FileStreamOut, null,true);
+                            sound.WriteFile(FileStreamOut, null,true);
                             
                         }
 
@@ -137,7 +137,7 @@ namespace TS4SoundTool
                         sourceFiles[RecordPosition].Instance = instance;
                         // In the split case Reserved was already copied from the stub, so it is
                         // only taken here for a directly stored sound.
-                        if(resourceType ==0x01A527DB) sourceFiles[RecordPosition].Reserved = ResourceSNR.Reserved;
+                        if(resourceType ==0x01A527DB) sourceFiles[RecordPosition].Reserved = sound.Reserved;
 
                     }
                 }
@@ -234,7 +234,7 @@ namespace TS4SoundTool
             string openFileName = openFileNames[0];
             FileInfo fi = new FileInfo(openFileName);
             SoundFormat toConvertFormat;
-            uint previousExtension;
+            uint resourceType;
             ulong instance;
 
             Cursor.Current = Cursors.WaitCursor;
@@ -244,12 +244,12 @@ namespace TS4SoundTool
             if (fi.Extension.Equals(".sns", StringComparison.InvariantCultureIgnoreCase))
             {
                 toConvertFormat = SoundFormat.sns;
-                previousExtension = 0x01EEF63A;
+                resourceType = 0x01EEF63A;
             }
             else
             {
                 toConvertFormat = SoundFormat.snr;
-                previousExtension = 0x01A527DB;
+                resourceType = 0x01A527DB;
             }
 
             switch(propx.audioType)
@@ -288,7 +288,7 @@ namespace TS4SoundTool
             }
 
             string sInstance = instance.ToString("X16");
-            TGI tgi = new TGI(previousExtension, 0x001407ECu, instance);
+            TGI tgi = new TGI(resourceType, 0x001407ECu, instance);
 
             Predicate<IResourceIndexEntry> p = (r => r.ResourceType == tgi.Type & r.ResourceGroup == tgi.Group & r.Instance == tgi.Instance);
             IResourceIndexEntry searchResult = null;
@@ -359,7 +359,7 @@ namespace TS4SoundTool
 
                     using (FileStream fileStream = new FileStream(sourceFiles[RecordPosition].tempFileName, FileMode.Open))
                     {
-                        AUD aud = new AUD(fileStream, previousExtension);
+                        AUD aud = new AUD(fileStream, resourceType);
 
                         if (fi.Extension.Equals(".mp3", StringComparison.InvariantCultureIgnoreCase))
                         {
@@ -499,11 +499,11 @@ namespace TS4SoundTool
                 else if (toConvertFormat == SoundFormat.sns)
                 {
 
-                    MemoryStream FileSNR = new MemoryStream();
                     MemoryStream FileSNS = new MemoryStream();
+                    MemoryStream FileSNR = new MemoryStream();
                     using (FileStream fileStream = new FileStream(sourceFiles[RecordPosition].tempFileName, FileMode.Open))
                     {
-                        AUD aud = new AUD(fileStream, previousExtension);
+                        AUD aud = new AUD(fileStream, resourceType);
 
                         if (fi.Extension.Equals(".mp3", StringComparison.InvariantCultureIgnoreCase))
                         {
@@ -638,21 +638,21 @@ namespace TS4SoundTool
                         aud.isLooped = propx.isLooped;
 
                         // The two streams are stored under different types with the same group and
-                        // instance: FileSNR under 0x01EEF63A and FileSNS under 0x01A527DB.
+                        // instance: FileSNS under 0x01EEF63A and FileSNR under 0x01A527DB.
                         // CreateSourceFile and ExportAll rely on this pairing: they treat an 8 or
                         // 16 byte 0x01A527DB entry as pointing to its 0x01EEF63A twin.
-                        aud.WriteFile(FileSNR, FileSNS, false);
+                        aud.WriteFile(FileSNS, FileSNR, false);
 
                     }
 
-                    FileSNR.Position = 0;
-                    IResourceIndexEntry resource = package.AddResource(PackageTGI, FileSNR, true);
+                    FileSNS.Position = 0;
+                    IResourceIndexEntry resource = package.AddResource(PackageTGI, FileSNS, true);
                     if (resource != null) resource.Compressed = 0x5A42;
 
                     PackageTGI = new TGIBlock(0, null, 0x01A527DB, tgi.Group, tgi.Instance);
 
-                    FileSNS.Position = 0;
-                    resource = package.AddResource(PackageTGI, FileSNS, true);
+                    FileSNR.Position = 0;
+                    resource = package.AddResource(PackageTGI, FileSNR, true);
                     if (resource != null) resource.Compressed = 0x5A42;
 
                 }
@@ -756,24 +756,24 @@ namespace TS4SoundTool
 
             foreach (DataGridViewRow r in dgAUD.Rows)
             {
-                string instance = r.Cells[0].Value.ToString();
+                string sInstance = r.Cells[0].Value.ToString();
 
-                if (instance != null)
+                if (sInstance != null)
                 {
-                    ulong instance1;
+                    ulong instance;
 
                     try
                     {
-                        instance1 = (ulong)Convert.ToInt64(instance, 16);
+                        instance = (ulong)Convert.ToInt64(sInstance, 16);
                     }
                     catch
                     {
-                        instance1 = 0UL;
+                        instance = 0UL;
                     }
 
                     uint resourceType = 0x01A527DB;
-                    Predicate<IResourceIndexEntry> p = (r1 => r1.ResourceType == resourceType & r1.ResourceGroup == 0x001407EC & r1.Instance == instance1);
-                    string userTitle;
+                    Predicate<IResourceIndexEntry> p = (r1 => r1.ResourceType == resourceType & r1.ResourceGroup == 0x001407EC & r1.Instance == instance);
+                    string nameSuffix;
 
                     foreach (Package p1 in lookupCPacks)
                     {
@@ -796,13 +796,13 @@ namespace TS4SoundTool
                         }
                     }
 
-                    userTitle = string.Empty;
+                    nameSuffix = string.Empty;
 
-                    // When the key is missing, TryGetValue sets userTitle to null, and null
+                    // When the key is missing, TryGetValue sets nameSuffix to null, and null
                     // interpolates as nothing.
-                    if (audNameMap.TryGetValue(instance1, out userTitle))
+                    if (audNameMap.TryGetValue(instance, out nameSuffix))
 
-                        userTitle = "_" + userTitle;
+                        nameSuffix = "_" + nameSuffix;
 
                     string outputFileName = GlobalDirectoryName + "\\";
 
@@ -813,16 +813,16 @@ namespace TS4SoundTool
                             switch(TargetFormat)
                             {
                                 case SoundFormat.mp3:
-                                    outputFileName = $"{outputFileName}S4_01EEF63A_001407EC_{instance}{userTitle}%%+_AUD.mp3";
+                                    outputFileName = $"{outputFileName}S4_01EEF63A_001407EC_{sInstance}{nameSuffix}%%+_AUD.mp3";
                                     break;
 
                                 case SoundFormat.sns:
-                                    outputFileName = $"{outputFileName}S4_01EEF63A_001407EC_{instance}{userTitle}%%+_AUD.sns";
+                                    outputFileName = $"{outputFileName}S4_01EEF63A_001407EC_{sInstance}{nameSuffix}%%+_AUD.sns";
                                     break;
 
 
                                 default:
-                                    outputFileName = $"{outputFileName}S4_01EEF63A_001407EC_{instance}{userTitle}%%+_AUD.sns";
+                                    outputFileName = $"{outputFileName}S4_01EEF63A_001407EC_{sInstance}{nameSuffix}%%+_AUD.sns";
                                     break;
                             }
                             break;
@@ -831,15 +831,15 @@ namespace TS4SoundTool
                             switch (TargetFormat)
                             {
                                 case SoundFormat.mp3:
-                                    outputFileName = $"{outputFileName}S4_01A527DB_001407EC_{instance}{userTitle}%%+_AUD.mp3";
+                                    outputFileName = $"{outputFileName}S4_01A527DB_001407EC_{sInstance}{nameSuffix}%%+_AUD.mp3";
                                     break;
 
                                 case SoundFormat.sns:
-                                    outputFileName = $"{outputFileName}S4_01A527DB_001407EC_{instance}{userTitle}%%+_AUD.snr";
+                                    outputFileName = $"{outputFileName}S4_01A527DB_001407EC_{sInstance}{nameSuffix}%%+_AUD.snr";
                                     break;
 
                                 default:
-                                    outputFileName = $"{outputFileName}S4_01A527DB_001407EC_{instance}{userTitle}%%+_AUD.snr";
+                                    outputFileName = $"{outputFileName}S4_01A527DB_001407EC_{sInstance}{nameSuffix}%%+_AUD.snr";
                                     break;
                             }
                             break;
