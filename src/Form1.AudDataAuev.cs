@@ -207,17 +207,17 @@ namespace TS4SoundTool
                     // is read.
                     while ((s.Position < s.Length) && (Flags != 0x8000))
                     {
-                        byte[] A = br.ReadBytes(2);
-                        byte[] B = br.ReadBytes(2);
-                        byte[] C = br.ReadBytes(4);
+                        byte[] FlagsBytes = br.ReadBytes(2);
+                        byte[] BlockSizeBytes = br.ReadBytes(2);
+                        byte[] SamplesBytes = br.ReadBytes(4);
                         // The block header is big-endian. Reversing the bytes lets BitConverter
                         // read it on a little-endian host.
-                        Array.Reverse(A);
-                        Array.Reverse(B);
-                        Array.Reverse(C);
-                        Flags = BitConverter.ToUInt16(A, 0);
-                        BlockSize = BitConverter.ToUInt16(B, 0);
-                        Samples = BitConverter.ToUInt32(C, 0);
+                        Array.Reverse(FlagsBytes);
+                        Array.Reverse(BlockSizeBytes);
+                        Array.Reverse(SamplesBytes);
+                        Flags = BitConverter.ToUInt16(FlagsBytes, 0);
+                        BlockSize = BitConverter.ToUInt16(BlockSizeBytes, 0);
+                        Samples = BitConverter.ToUInt32(SamplesBytes, 0);
 
                         // BlockSize counts the 8 header bytes just read, so the payload ends 8
                         // bytes earlier.
@@ -332,12 +332,12 @@ namespace TS4SoundTool
                             // big-endian offset, then count times channels 16-bit samples.
                             if (GR.UncompressedSamples == 0xEE)
                             {
-                                byte[] h1 = br.ReadBytes(4);
-                                byte[] h2 = br.ReadBytes(4);
-                                Array.Reverse(h1);
-                                Array.Reverse(h2);
-                                GR.UncCount = BitConverter.ToInt32(h1, 0);
-                                GR.UncOffset = BitConverter.ToInt32(h2, 0);
+                                byte[] UncCountBytes = br.ReadBytes(4);
+                                byte[] UncOffsetBytes = br.ReadBytes(4);
+                                Array.Reverse(UncCountBytes);
+                                Array.Reverse(UncOffsetBytes);
+                                GR.UncCount = BitConverter.ToInt32(UncCountBytes, 0);
+                                GR.UncOffset = BitConverter.ToInt32(UncOffsetBytes, 0);
                                 if (GR.UncCount > 0)
                                 {
                                     // Rejects a count whose samples could not fit in the rest of
@@ -396,29 +396,29 @@ namespace TS4SoundTool
                 bw.Write(Codec);
                 bw.Write(ChannelValue);
                 // All header fields after Codec and ChannelValue are written big-endian.
-                byte[] A = BitConverter.GetBytes(SampleRate);
-                byte[] B = BitConverter.GetBytes(TotalSamples);
-                byte[] C = BitConverter.GetBytes(SingleBlockSize);
-                byte[] D = BitConverter.GetBytes(TotalSamples2);
-                Array.Reverse(A);
-                Array.Reverse(B);
-                Array.Reverse(C);
-                Array.Reverse(D);
+                byte[] SampleRateBytes = BitConverter.GetBytes(SampleRate);
+                byte[] TotalSamplesBytes = BitConverter.GetBytes(TotalSamples);
+                byte[] SingleBlockSizeBytes = BitConverter.GetBytes(SingleBlockSize);
+                byte[] TotalSamples2Bytes = BitConverter.GetBytes(TotalSamples2);
+                Array.Reverse(SampleRateBytes);
+                Array.Reverse(TotalSamplesBytes);
+                Array.Reverse(SingleBlockSizeBytes);
+                Array.Reverse(TotalSamples2Bytes);
 
-                // After reversal, B[0] is the most significant byte. Adding 32 sets the loop bit
-                // in the first written byte of the sample count.
+                // After reversal, TotalSamplesBytes[0] is the most significant byte. Adding 32 sets the
+                // loop bit in the first written byte of the sample count.
                 if ((isLooped == 1) && (!play))
-                    B[0] += 32;
+                    TotalSamplesBytes[0] += 32;
 
-                bw.Write(A);
-                bw.Write(B);
+                bw.Write(SampleRateBytes);
+                bw.Write(TotalSamplesBytes);
                 // This writes a 4-byte int zero. It is present only when the loop bit was set
                 // above, so the two conditions must stay identical.
                 if ((isLooped == 1) && (!play))
                     bw.Write(0);
 
-                bw.Write(C);
-                bw.Write(D);
+                bw.Write(SingleBlockSizeBytes);
+                bw.Write(TotalSamples2Bytes);
 
                 // Codec 4 stores XAS blocks. Codec 5 stores granules in the same bit layout that
                 // ReadHeaderless parses.
@@ -479,12 +479,12 @@ namespace TS4SoundTool
                         // little-endian samples, the same as the reader.
                         if (GR.UncompressedSamples != 0)
                         {
-                            byte[] h1 = BitConverter.GetBytes(GR.UncCount);
-                            byte[] h2 = BitConverter.GetBytes(GR.UncOffset);
-                            Array.Reverse(h1);
-                            Array.Reverse(h2);
-                            bw.Write(h1);
-                            bw.Write(h2);
+                            byte[] UncCountBytes = BitConverter.GetBytes(GR.UncCount);
+                            byte[] UncOffsetBytes = BitConverter.GetBytes(GR.UncOffset);
+                            Array.Reverse(UncCountBytes);
+                            Array.Reverse(UncOffsetBytes);
+                            bw.Write(UncCountBytes);
+                            bw.Write(UncOffsetBytes);
                             for (int i = 0; i < GR.UncCount * GR.MPEGchannels; i++)
                             {
                                 bw.Write(GR.UncData[i]);
@@ -508,15 +508,15 @@ namespace TS4SoundTool
                 {
                     if (GR.Block != PrevBlock)
                     {
-                        byte[] A = BitConverter.GetBytes(GR.Flags);
-                        byte[] B = BitConverter.GetBytes(GR.BlockSize);
-                        byte[] C = BitConverter.GetBytes(GR.Samples);
-                        Array.Reverse(A);
-                        Array.Reverse(B);
-                        Array.Reverse(C);
-                        bw.Write(A);
-                        bw.Write(B);
-                        bw.Write(C);
+                        byte[] FlagsBytes = BitConverter.GetBytes(GR.Flags);
+                        byte[] BlockSizeBytes = BitConverter.GetBytes(GR.BlockSize);
+                        byte[] SamplesBytes = BitConverter.GetBytes(GR.Samples);
+                        Array.Reverse(FlagsBytes);
+                        Array.Reverse(BlockSizeBytes);
+                        Array.Reverse(SamplesBytes);
+                        bw.Write(FlagsBytes);
+                        bw.Write(BlockSizeBytes);
+                        bw.Write(SamplesBytes);
                     }
 
                     bs.Write(GR.UncompressedSamples, 8);
@@ -566,12 +566,12 @@ namespace TS4SoundTool
                     bs.Align();
                     if (GR.UncompressedSamples != 0)
                     {
-                        byte[] h1 = BitConverter.GetBytes(GR.UncCount);
-                        byte[] h2 = BitConverter.GetBytes(GR.UncOffset);
-                        Array.Reverse(h1);
-                        Array.Reverse(h2);
-                        bw.Write(h1);
-                        bw.Write(h2);
+                        byte[] UncCountBytes = BitConverter.GetBytes(GR.UncCount);
+                        byte[] UncOffsetBytes = BitConverter.GetBytes(GR.UncOffset);
+                        Array.Reverse(UncCountBytes);
+                        Array.Reverse(UncOffsetBytes);
+                        bw.Write(UncCountBytes);
+                        bw.Write(UncOffsetBytes);
                         for (int i = 0; i < GR.UncCount * GR.MPEGchannels; i++)
                         {
                             bw.Write(GR.UncData[i]);
@@ -597,18 +597,18 @@ namespace TS4SoundTool
 
                 bw.Write(Codec);
                 bw.Write(ChannelValue);
-                byte[] A = BitConverter.GetBytes(SampleRate);
-                byte[] B = BitConverter.GetBytes(TotalSamples);
-                Array.Reverse(A);
-                Array.Reverse(B);
-                // After reversal, B[0] is the most significant byte, where the reader takes the
-                // flags from.
+                byte[] SampleRateBytes = BitConverter.GetBytes(SampleRate);
+                byte[] TotalSamplesBytes = BitConverter.GetBytes(TotalSamples);
+                Array.Reverse(SampleRateBytes);
+                Array.Reverse(TotalSamplesBytes);
+                // After reversal, TotalSamplesBytes[0] is the most significant byte, where the reader
+                // takes the flags from.
                 if (isLooped == 1)
-                    B[0] += 32;
-                B[0] += 64;
+                    TotalSamplesBytes[0] += 32;
+                TotalSamplesBytes[0] += 64;
                 
-                bw.Write(A);
-                bw.Write(B);
+                bw.Write(SampleRateBytes);
+                bw.Write(TotalSamplesBytes);
             }
         }
         public class DATA
@@ -956,9 +956,9 @@ namespace TS4SoundTool
             /// </summary>
             public void SeekToAlignment(BinaryReader br, uint alignmentMask)
             {
-                int erm = (int)br.BaseStream.Position;
-                int aligned = (-(int)erm) & (int)alignmentMask;
-                br.BaseStream.Seek(erm + aligned, SeekOrigin.Begin);
+                int position = (int)br.BaseStream.Position;
+                int aligned = (-(int)position) & (int)alignmentMask;
+                br.BaseStream.Seek(position + aligned, SeekOrigin.Begin);
             }
             public uint GetAlignmentForType(uint code)
             {
@@ -1115,9 +1115,9 @@ namespace TS4SoundTool
                     anOffset += (int)anPos;
                     anPos = br.BaseStream.Position;
                     br.BaseStream.Seek(anOffset, SeekOrigin.Begin);
-                    string sAString = ReadString(br);
+                    string text = ReadString(br);
                     br.BaseStream.Seek(anPos, SeekOrigin.Begin);
-                    return sAString;
+                    return text;
                 }
                 else
                     return string.Empty;

@@ -907,45 +907,45 @@ namespace TS4SoundTool
                     BitReader bitReader = new BitReader(s);
                     while (s.Position < s.Length)
                     {
-                        Granule test = new Granule();
-                        test.UncompressedSamples = (byte)bitReader.Read(8);
-                        test.MPEGversion = (byte)bitReader.Read(2); //2bits
-                        test.MPEGsampleRateIndex = (byte)bitReader.Read(2);
-                        test.MPEGchannelMode = (byte)bitReader.Read(2);
-                        test.MPEGmodeExtension = (byte)bitReader.Read(2);
-                        test.Index = (byte)bitReader.Read(1); //1bit
+                        Granule granule = new Granule();
+                        granule.UncompressedSamples = (byte)bitReader.Read(8);
+                        granule.MPEGversion = (byte)bitReader.Read(2); //2bits
+                        granule.MPEGsampleRateIndex = (byte)bitReader.Read(2);
+                        granule.MPEGchannelMode = (byte)bitReader.Read(2);
+                        granule.MPEGmodeExtension = (byte)bitReader.Read(2);
+                        granule.Index = (byte)bitReader.Read(1); //1bit
                         // Channel mode 3 is single channel; every other mode carries two.
-                        test.MPEGchannels = test.MPEGchannelMode == 3 ? 1 : 2;
-                        test.channelInfo = new ChannelInfo[test.MPEGchannels];
+                        granule.MPEGchannels = granule.MPEGchannelMode == 3 ? 1 : 2;
+                        granule.channelInfo = new ChannelInfo[granule.MPEGchannels];
 
                         // Four scfsi bits per channel are present only when Index is 1 and the
                         // version field is 3.
-                        if (test.Index == 1 && test.MPEGversion == 3)
+                        if (granule.Index == 1 && granule.MPEGversion == 3)
                         {
-                            for (int j = 0; j < test.MPEGchannels; j++)
+                            for (int j = 0; j < granule.MPEGchannels; j++)
                             {
-                                test.channelInfo[j].Scfsi = (uint)bitReader.Read(4);
+                                granule.channelInfo[j].Scfsi = (uint)bitReader.Read(4);
                             }
                         }
 
-                        for (int j = 0; j < test.MPEGchannels; j++)
+                        for (int j = 0; j < granule.MPEGchannels; j++)
                         {
                             // Per channel there is a 12-bit size followed by two raw fields, 59
                             // bits in all for version 3 and 63 otherwise. Size is the bit length
                             // of that channel's data, which is copied below.
-                            test.channelInfo[j].Size = bitReader.Read(12);
-                            test.channelInfo[j].SideInfo0 = (uint)bitReader.Read(32);
-                            if(test.MPEGversion == 3) test.channelInfo[j].SideInfo1 = (uint)bitReader.Read(15);
-                            else test.channelInfo[j].SideInfo1 = (uint)bitReader.Read(19);
+                            granule.channelInfo[j].Size = bitReader.Read(12);
+                            granule.channelInfo[j].SideInfo0 = (uint)bitReader.Read(32);
+                            if(granule.MPEGversion == 3) granule.channelInfo[j].SideInfo1 = (uint)bitReader.Read(15);
+                            else granule.channelInfo[j].SideInfo1 = (uint)bitReader.Read(19);
                         }
 
                         uint CumulativeSize = 0;
-                        for (int j = 0; j < test.MPEGchannels; j++)
+                        for (int j = 0; j < granule.MPEGchannels; j++)
                         {
-                            CumulativeSize += (uint)test.channelInfo[j].Size;
+                            CumulativeSize += (uint)granule.channelInfo[j].Size;
                         }
 
-                        test.Data = new MemoryStream();
+                        granule.Data = new MemoryStream();
                         while (CumulativeSize != 0)
                         {
                             // The summed bit sizes are copied in chunks of at most 8 bits, one
@@ -953,10 +953,10 @@ namespace TS4SoundTool
                             // three bytes with 5 bits in the last.
                             int bits = Math.Min(8, (int)CumulativeSize);
                             int fb = bitReader.Read(bits);
-                            test.Data.WriteByte((byte)fb);
+                            granule.Data.WriteByte((byte)fb);
                             CumulativeSize -= (uint)bits;
                         }
-                        test.Data.Position = 0;
+                        granule.Data.Position = 0;
 
                         // bitReader and binReader share s, so the fields below are read from s's
                         // position after Align.
@@ -965,30 +965,30 @@ namespace TS4SoundTool
                         // A value of 238 marks a granule followed by two big-endian ints and then
                         // UncCount 16-bit values per channel. Those values are read without byte
                         // reversal.
-                        if (test.UncompressedSamples == 238)
+                        if (granule.UncompressedSamples == 238)
                         {
                             byte[] UncCountBytes = binReader.ReadBytes(4);
                             byte[] UncOffsetBytes = binReader.ReadBytes(4);
                             Array.Reverse(UncCountBytes);
                             Array.Reverse(UncOffsetBytes);
-                            test.UncCount = BitConverter.ToInt32(UncCountBytes, 0);
-                            test.UncOffset = BitConverter.ToInt32(UncOffsetBytes, 0);
-                            if (test.UncCount > 0)
+                            granule.UncCount = BitConverter.ToInt32(UncCountBytes, 0);
+                            granule.UncOffset = BitConverter.ToInt32(UncOffsetBytes, 0);
+                            if (granule.UncCount > 0)
                             {
                                 // The check is done in long so a large count cannot overflow
                                 // before the allocation. A count of zero or less reads no samples.
-                                if ((long)test.UncCount * test.MPEGchannels * 2 > s.Length - s.Position)
+                                if ((long)granule.UncCount * granule.MPEGchannels * 2 > s.Length - s.Position)
                                 {
                                     throw new EndOfStreamException();
                                 }
-                                test.UncData = new ushort[test.UncCount * test.MPEGchannels];
-                                for (int j = 0; j < (test.UncCount * test.MPEGchannels); j++)
+                                granule.UncData = new ushort[granule.UncCount * granule.MPEGchannels];
+                                for (int j = 0; j < (granule.UncCount * granule.MPEGchannels); j++)
                                 {
-                                    test.UncData[j] = binReader.ReadUInt16();
+                                    granule.UncData[j] = binReader.ReadUInt16();
                                 }
                             }
                         }
-                        Granules.Add(test);
+                        Granules.Add(granule);
                     }
                 }
                 #endregion
