@@ -471,15 +471,15 @@ namespace TS4SoundTool
 
 			if (ValidateIID(tbIID))
 			{
-				TGI tgiLookup0 = new TGI(0xFD04E3BE, 0x00000000, lookupIID);
-				Predicate<IResourceIndexEntry> lookup0 = r => r.ResourceType == tgiLookup0.Type && r.ResourceGroup == tgiLookup0.Group && r.Instance == tgiLookup0.Instance;
+				TGI tgiLookup = new TGI(0xFD04E3BE, 0x00000000, lookupIID);
+				Predicate<IResourceIndexEntry> lookup = r => r.ResourceType == tgiLookup.Type && r.ResourceGroup == tgiLookup.Group && r.Instance == tgiLookup.Instance;
 				// lookupCPacks exists only after a package has been opened. The first package
 				// containing the instance wins.
 				foreach (Package package in this.lookupCPacks)
 				{
 					if (package != null)
 					{
-						IResourceIndexEntry rie = package.Find(lookup0);
+						IResourceIndexEntry rie = package.Find(lookup);
 						if (rie != null)
 						{
 							Stream s = package.GetResource(rie);
@@ -488,7 +488,7 @@ namespace TS4SoundTool
 							this.propx = new PROPX(reader);
 
 							this.propx.name = lookupIID.ToString("X16");
-							this.propx.instance = tgiLookup0.Instance;
+							this.propx.instance = tgiLookup.Instance;
 							// A looked-up entry is always tagged SoundEvent, so encoding feeds it
 							// a single input.
 							this.propx.audioType = AudioType.SoundEvent;
@@ -510,13 +510,13 @@ namespace TS4SoundTool
 		private void btnMaster_Click(object sender, EventArgs e)
 		{
 			// The instance is fixed, and the same search order is used as for a typed lookup.
-			TGI tgiLookup4 = new TGI(0xFD04E3BE, 0x00000000, 5793050233041862171ul);
-			Predicate<IResourceIndexEntry> lookup4 = r => r.ResourceType == tgiLookup4.Type && r.ResourceGroup == tgiLookup4.Group && r.Instance == tgiLookup4.Instance;
+			TGI tgiMaster = new TGI(0xFD04E3BE, 0x00000000, 5793050233041862171ul);
+			Predicate<IResourceIndexEntry> lookupMaster = r => r.ResourceType == tgiMaster.Type && r.ResourceGroup == tgiMaster.Group && r.Instance == tgiMaster.Instance;
 			foreach (Package package in this.lookupCPacks)
 			{
 				if (package != null)
 				{
-					IResourceIndexEntry rie = package.Find(lookup4);
+					IResourceIndexEntry rie = package.Find(lookupMaster);
 					if (rie != null)
 					{
 						Stream s = package.GetResource(rie);
@@ -524,12 +524,12 @@ namespace TS4SoundTool
 						BinaryReader reader = new BinaryReader(s);
 						this.propx = new PROPX(reader);
 
-						this.propx.name = tgiLookup4.Instance.ToString("X16");
-						this.propx.instance = tgiLookup4.Instance;
+						this.propx.name = tgiMaster.Instance.ToString("X16");
+						this.propx.instance = tgiMaster.Instance;
 						// Tagging as MusicModal makes RunEALayer3 pass eight inputs when encoding.
 						this.propx.audioType = AudioType.MusicModal;
 						this.propx.hasChanges = false;
-						this.txtHash.Text = tgiLookup4.Instance.ToString("X16");
+						this.txtHash.Text = tgiMaster.Instance.ToString("X16");
 						this.txtHash.ForeColor = Color.Black;
 
 						this.dgAUD.Rows.Clear();

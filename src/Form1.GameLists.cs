@@ -48,27 +48,27 @@ namespace TS4SoundTool {
 					// / 8 = 3. RELOFFSET_NULL is kept as is so the list walks below can stop on
 					// it.
 					for (int i = 0; i < (long)tableInfo3.mnRowCount; i++) {
-						DATA.ObjectRef obj2 = (DATA.ObjectRef)tableInfo3.mnValues[i, 0];
-						if (obj2.mDataOffset != RELOFFSET_NULL) obj2.mValue = (obj2.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
-						else obj2.mValue = RELOFFSET_NULL;
+						DATA.ObjectRef objRef = (DATA.ObjectRef)tableInfo3.mnValues[i, 0];
+						if (objRef.mDataOffset != RELOFFSET_NULL) objRef.mValue = (objRef.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
+						else objRef.mValue = RELOFFSET_NULL;
 					}
 					// Columns 1 and 2 of table 0 are converted without the null check, so both
 					// must hold real offsets into table 1.
 					for (int m = 0; m < (long)tableInfo0.mnRowCount; m++) {
-						DATA.ObjectRef obj2 = (DATA.ObjectRef)tableInfo0.mnValues[m, 1];
-						obj2.mValue = (obj2.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
-						obj2 = (DATA.ObjectRef)tableInfo0.mnValues[m, 2];
-						obj2.mValue = (obj2.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
+						DATA.ObjectRef objRef = (DATA.ObjectRef)tableInfo0.mnValues[m, 1];
+						objRef.mValue = (objRef.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
+						objRef = (DATA.ObjectRef)tableInfo0.mnValues[m, 2];
+						objRef.mValue = (objRef.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
 					}
 					// Column 0 of a table 1 row points into table 3, where the node's child list
 					// starts. Column 2 points into table 4, where its attribute list starts.
 					for (int n = 0; n < (long)tableInfo1.mnRowCount; n++) {
-						DATA.ObjectRef obj2 = (DATA.ObjectRef)tableInfo1.mnValues[n, 0];
-						if (obj2.mDataOffset != RELOFFSET_NULL) obj2.mValue = (obj2.mDataOffset - tableInfo3.mnRowOffset) / (int)tableInfo3.mnRowSize;
-						else obj2.mValue = RELOFFSET_NULL;
-						obj2 = (DATA.ObjectRef)tableInfo1.mnValues[n, 2];
-						if (obj2.mDataOffset != RELOFFSET_NULL) obj2.mValue = (obj2.mDataOffset - tableInfo4.mnRowOffset) / (int)tableInfo4.mnRowSize;
-						else obj2.mValue = RELOFFSET_NULL;
+						DATA.ObjectRef objRef = (DATA.ObjectRef)tableInfo1.mnValues[n, 0];
+						if (objRef.mDataOffset != RELOFFSET_NULL) objRef.mValue = (objRef.mDataOffset - tableInfo3.mnRowOffset) / (int)tableInfo3.mnRowSize;
+						else objRef.mValue = RELOFFSET_NULL;
+						objRef = (DATA.ObjectRef)tableInfo1.mnValues[n, 2];
+						if (objRef.mDataOffset != RELOFFSET_NULL) objRef.mValue = (objRef.mDataOffset - tableInfo4.mnRowOffset) / (int)tableInfo4.mnRowSize;
+						else objRef.mValue = RELOFFSET_NULL;
 					}
 
 					// Reset for every package. A key whose string is absent from this package's
@@ -101,12 +101,12 @@ namespace TS4SoundTool {
 
 					while (objects.mValue != RELOFFSET_NULL) {
 						uint tag = (uint)tableInfo1.mnValues[objects.mValue, 1];
-						DATA.ObjectRef @val = (DATA.ObjectRef)tableInfo1.mnValues[objects.mValue, 2];
+						DATA.ObjectRef val = (DATA.ObjectRef)tableInfo1.mnValues[objects.mValue, 2];
 
 						// Only "R" nodes whose n attribute is "recipe" are followed into
 						// LoadMusicClips.
-						if (tag == resourceTypeKey && @val.mDataOffset != RELOFFSET_NULL) {
-							Dictionary<string, string> v = GetXmlAttributes(@val.mValue);
+						if (tag == resourceTypeKey && val.mDataOffset != RELOFFSET_NULL) {
+							Dictionary<string, string> v = GetXmlAttributes(val.mValue);
 							string v1 = string.Empty;
 							v.TryGetValue("n", out v1);
 							if (v1 == "recipe") {
@@ -415,16 +415,16 @@ namespace TS4SoundTool {
 			// hash, "_st_a_EP01_01" is tried next.
 			foreach (KeyValuePair<ulong, ulong> kvp in parentMap) {
 				string n = string.Empty;
-				int kvp2 = 0;
+				int packIndex = 0;
 				if (stationNameMap.TryGetValue(kvp.Value, out n)) {
 					// Every parentMap key was added to keyMap first, so this lookup always
 					// succeeds.
-					keyMap.TryGetValue(kvp.Key, out kvp2);
-					if (allPackKeys[kvp2] != "BG") {
+					keyMap.TryGetValue(kvp.Key, out packIndex);
+					if (allPackKeys[packIndex] != "BG") {
 						int l = n.LastIndexOf("_");
 						// Names with no underscore, or with only a leading one, are skipped.
 						if (l > 0) {
-							string modalObjectKey = n.Substring(0, l) + "_" + allPackKeys[kvp2] + n.Substring(l);
+							string modalObjectKey = n.Substring(0, l) + "_" + allPackKeys[packIndex] + n.Substring(l);
 							ulong m = FNVhash.FNV64(modalObjectKey);
 							if (keyMap.ContainsKey(m)) MusicData.Add(modalObjectKey);
 							else {

@@ -82,9 +82,9 @@ namespace TS4SoundTool
 
                     // A relative path here resolves against the process's current directory, not
                     // against the folder holding Install_Dir.txt.
-                    DirectoryInfo manualTest = new DirectoryInfo(Installation_Directory_Path);
+                    DirectoryInfo installDir = new DirectoryInfo(Installation_Directory_Path);
 
-                    if (!manualTest.Exists)
+                    if (!installDir.Exists)
                     {
 
                         MessageBox.Show(String.Format("The Sims 4 installation directory path {0} in Install_Dir.txt does not exists.", Installation_Directory_Path), Title_Label);
@@ -107,9 +107,9 @@ namespace TS4SoundTool
 
                 // A registry value wins even when Install_Dir.txt exists. If that registry path
                 // does not exist, this throws and never falls back to the file.
-                DirectoryInfo manualTest = new DirectoryInfo(Installation_Directory_Path);
+                DirectoryInfo installDir = new DirectoryInfo(Installation_Directory_Path);
 
-                if (!manualTest.Exists)
+                if (!installDir.Exists)
                 {
 
                     MessageBox.Show(String.Format("The Sims 4 installation directory path {0} found in the Windows Registry does not exists.", Installation_Directory_Path), Title_Label);
