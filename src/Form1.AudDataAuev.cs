@@ -957,7 +957,7 @@ namespace TS4SoundTool
             public void SeekToAlignment(BinaryReader br, uint alignmentMask)
             {
                 int position = (int)br.BaseStream.Position;
-                int aligned = (-(int)position) & (int)alignmentMask;
+                int aligned = -position & (int)alignmentMask;
                 br.BaseStream.Seek(position + aligned, SeekOrigin.Begin);
             }
             public uint GetAlignmentForType(uint code)
@@ -996,43 +996,43 @@ namespace TS4SoundTool
                 // byte. Unknown codes return null and read nothing.
                 if ((typeCode == 0) || (typeCode == 2) || (typeCode == 3))
                 {
-                    ret = (byte)br.ReadByte();
+                    ret = br.ReadByte();
                 }
                 else if (typeCode == 1)
                 {
-                    ret = (byte)br.ReadByte();
+                    ret = br.ReadByte();
                 }
                 else if (typeCode == 4)
                 {
-                    ret = (Int16)br.ReadInt16();
+                    ret = br.ReadInt16();
                 }
                 else if (typeCode == 5)
                 {
-                    ret = (UInt16)br.ReadUInt16();
+                    ret = br.ReadUInt16();
                 }
                 else if (typeCode == 6)
                 {
-                    ret = (Int32)br.ReadInt32();
+                    ret = br.ReadInt32();
                 }
                 else if (typeCode == 7)
                 {
-                    ret = (UInt32)br.ReadUInt32();
+                    ret = br.ReadUInt32();
                 }
                 else if (typeCode == 8)
                 {
-                    ret = (Int64)br.ReadInt64();
+                    ret = br.ReadInt64();
                 }
                 else if (typeCode == 9)
                 {
-                    ret = (UInt64)br.ReadUInt64();
+                    ret = br.ReadUInt64();
                 }
                 else if (typeCode == 10)
                 {
-                    ret = (Single)br.ReadSingle();
+                    ret = br.ReadSingle();
                 }
                 else if (typeCode == 11)
                 {
-                    ret = (String)ReadOffsetString(br);
+                    ret = ReadOffsetString(br);
                 }
                 else if (typeCode == 12)
                 {

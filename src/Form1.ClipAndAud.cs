@@ -447,13 +447,13 @@ namespace TS4SoundTool
                             // chars for that size to hold.
                             w.Write(0x8C);
                             w.Write(i);
-                            w.Write((int)0);
+                            w.Write(0);
                             w.Write(Events[i].timeCode);
                             strLen = Events[i].eventName.Length;
                             w.Write(Events[i].eventName.ToCharArray());
                             while (strLen < 0x80)
                             {
-                                w.Write((Boolean)false);
+                                w.Write(false);
                                 ++strLen;
                             }
                         }
@@ -468,7 +468,7 @@ namespace TS4SoundTool
                 // The rig id is present only from version 17 on, as on read.
                 if (version1 >= 17) w.Write(rig);
                 codecDataPosition = w.BaseStream.Position;
-                w.Write((int)0); // Placeholder value.
+                w.Write(0); // Placeholder value.
 
                 // Each position is recorded before its placeholder so the value can be patched
                 // after the data behind it is written; the stream must be seekable.
@@ -484,16 +484,16 @@ namespace TS4SoundTool
                 w.Write(f1PaletteSize);
 
                 channelDataPosition = (int)w.BaseStream.Position;
-                w.Write((int)0); // Placeholder value.
+                w.Write(0); // Placeholder value.
 
                 f1PaletteDataPosition = w.BaseStream.Position;
-                w.Write((int)0); // Placeholder value.
+                w.Write(0); // Placeholder value.
 
                 namePosition = w.BaseStream.Position;
-                w.Write((int)0); // Placeholder value.
+                w.Write(0); // Placeholder value.
 
                 sourceAssetNamePosition = w.BaseStream.Position;
-                w.Write((int)0); // Placeholder value.
+                w.Write(0); // Placeholder value.
 
 
                 // Offsets are relative to the tag start. The header is 8 + 4 + 4 + 4 + 2 + 2 + 4 +
@@ -525,7 +525,7 @@ namespace TS4SoundTool
                 // palette must hold at least f1PaletteSize values.
                 for (int i = 0; i < f1PaletteSize; i++)
                 {
-                    w.Write((float)palette[i]);
+                    w.Write(palette[i]);
                 }
 
                 for (int ch = 0; ch < channelCount2; ch++)

@@ -47,14 +47,14 @@ namespace TS4SoundTool {
 					// offset 0x100, row size 8 and data offset 0x118 the index is (0x118 - 0x100)
 					// / 8 = 3. RELOFFSET_NULL is kept as is so the list walks below can stop on
 					// it.
-					for (int i = 0; i < (long)tableInfo3.mnRowCount; i++) {
+					for (int i = 0; i < tableInfo3.mnRowCount; i++) {
 						DATA.ObjectRef objRef = (DATA.ObjectRef)tableInfo3.mnValues[i, 0];
 						if (objRef.mDataOffset != RELOFFSET_NULL) objRef.mValue = (objRef.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
 						else objRef.mValue = RELOFFSET_NULL;
 					}
 					// Columns 1 and 2 of table 0 are converted without the null check, so both
 					// must hold real offsets into table 1.
-					for (int m = 0; m < (long)tableInfo0.mnRowCount; m++) {
+					for (int m = 0; m < tableInfo0.mnRowCount; m++) {
 						DATA.ObjectRef objRef = (DATA.ObjectRef)tableInfo0.mnValues[m, 1];
 						objRef.mValue = (objRef.mDataOffset - tableInfo1.mnRowOffset) / (int)tableInfo1.mnRowSize;
 						objRef = (DATA.ObjectRef)tableInfo0.mnValues[m, 2];
@@ -62,7 +62,7 @@ namespace TS4SoundTool {
 					}
 					// Column 0 of a table 1 row points into table 3, where the node's child list
 					// starts. Column 2 points into table 4, where its attribute list starts.
-					for (int n = 0; n < (long)tableInfo1.mnRowCount; n++) {
+					for (int n = 0; n < tableInfo1.mnRowCount; n++) {
 						DATA.ObjectRef objRef = (DATA.ObjectRef)tableInfo1.mnValues[n, 0];
 						if (objRef.mDataOffset != RELOFFSET_NULL) objRef.mValue = (objRef.mDataOffset - tableInfo3.mnRowOffset) / (int)tableInfo3.mnRowSize;
 						else objRef.mValue = RELOFFSET_NULL;

@@ -516,7 +516,7 @@ namespace TS4SoundTool
                                 aud.Granules[0].UncCount = 0;
                                 aud.Granules[0].UncOffset = 0;
                                 aud.Granules[0].BlockSize -= (ushort)((94 * aud.Granules[0].MPEGchannels) + 4 + 4);
-                                aud.FileSize -= (uint)((94 * aud.Granules[0].MPEGchannels) + 4 + 4);
+                                aud.FileSize -= (94 * aud.Granules[0].MPEGchannels) + 4 + 4;
                             }
 
                             if (aud.Granules[1].UncompressedSamples > 0)
@@ -525,7 +525,7 @@ namespace TS4SoundTool
                                 aud.Granules[1].UncCount = 0;
                                 aud.Granules[1].UncOffset = 0;
                                 aud.Granules[0].BlockSize -= (ushort)((94 * aud.Granules[0].MPEGchannels) + 4 + 4);
-                                aud.FileSize -= (uint)((94 * aud.Granules[0].MPEGchannels) + 4 + 4);
+                                aud.FileSize -= (94 * aud.Granules[0].MPEGchannels) + 4 + 4;
                             }
 
 
@@ -567,7 +567,7 @@ namespace TS4SoundTool
                             // sums are unchecked, so a total past 65535 wraps.
                             refGranule0.BlockSize += (ushort)(GranuleSize / 8);
                              if(GranuleSize % 8 != 0) refGranule0.BlockSize++;
-                                aud.FileSize += (ushort)(GranuleSize / 8);
+                                aud.FileSize += GranuleSize / 8;
                                 if (GranuleSize % 8 != 0) aud.FileSize++;
 
 
@@ -611,7 +611,7 @@ namespace TS4SoundTool
                                 }
                             refGranule0.BlockSize += (ushort)(GranuleSize / 8);
                             if (GranuleSize % 8 != 0) refGranule0.BlockSize++;
-                            aud.FileSize += (ushort)(GranuleSize / 8);
+                            aud.FileSize += GranuleSize / 8;
                             if (GranuleSize % 8 != 0) aud.FileSize++;
 
                             aud.Granules.Add(granule);
@@ -622,13 +622,13 @@ namespace TS4SoundTool
                             granule.Block = refGranule1.Block;
                             granule.Flags = refGranule1.Flags;
 
-                            refGranule0.BlockSize += (ushort)((16) );
-                            aud.FileSize += (ushort)(16);
+                            refGranule0.BlockSize += 16;
+                            aud.FileSize += 16;
 
                             // Pads FileSize to the next multiple of 16, always adding between 1
                             // and 16 bytes. For example, 1000 becomes 1008, and 1008 becomes 1024.
-                            refGranule0.BlockSize += (ushort)(((16) - aud.FileSize % (16)));
-                            aud.FileSize += ((16) - aud.FileSize % (16));
+                            refGranule0.BlockSize += (ushort)(16 - aud.FileSize % 16);
+                            aud.FileSize += 16 - aud.FileSize % 16;
 
                             aud.Granules.Add(granule);
 
