@@ -781,8 +781,6 @@ namespace TS4SoundTool
                     rowDataPos = br.BaseStream.Position;
 
                     // reset back to the Table Schema offset & read that table
-                    long anOffset;
-                    anOffset = 0;
                     br.BaseStream.Seek(nSchemaPos + mnSchemaOffset, SeekOrigin.Begin);
                     for (int i = 0; i < mnNumSchemas; ++i)
                     {
@@ -816,7 +814,6 @@ namespace TS4SoundTool
 
                             s.mSchemaColumn.Add(col);
                         }
-                        anOffset = br.BaseStream.Position;
                         br.BaseStream.Seek(anPos, SeekOrigin.Begin);
 
                         mSchema.Add(s);

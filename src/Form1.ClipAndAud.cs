@@ -181,7 +181,7 @@ namespace TS4SoundTool
                 // Streams under 12 bytes leave every field at its default, with arrays and strings
                 // null. Otherwise reading always starts at position 0, whatever the caller left,
                 // so the stream must be seekable.
-                if (br.BaseStream.Length < 12) { return; };
+                if (br.BaseStream.Length < 12) { return; }
                 br.BaseStream.Position = 0;
 
                 version1 = br.ReadInt32();
@@ -239,7 +239,6 @@ namespace TS4SoundTool
                         if (Events[i].size > 0)
                         {
                             EnsureAvailable(br, Events[i].size, 1);
-                            Events[i].data = new byte[Events[i].size];
                             Events[i].data = br.ReadBytes(Events[i].size);
                         }
                     }
@@ -249,7 +248,7 @@ namespace TS4SoundTool
                     // The rig id is present only from version 17 on.
                     if (version1 >= 17) {
                         rig = br.ReadUInt64();
-                    };
+                    }
                     codecDataLength = br.ReadInt32();
                     // Every offset read below, including each channel's dataOffset, is relative to
                     // this position at the start of the 8-byte tag. Example: a tag at 200 with

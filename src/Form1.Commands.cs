@@ -220,7 +220,7 @@ namespace TS4SoundTool
 				{
 					tabControl1.SelectTab(0);
 					// Setting Sorted after AddRange sorts the items already added.
-					SoundEvent_comboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					SoundEvent_comboBox.Items.AddRange(SoundEvents.ToArray());
 					SoundEvent_comboBox.Sorted = true;
 					SoundEvent_comboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -248,7 +248,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.MusicStation)
 				{
 					tabControl1.SelectTab(1);
-					MusicData_comboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					MusicData_comboBox.Items.AddRange(SoundEvents.ToArray());
 					MusicData_comboBox.Sorted = true;
 					MusicData_comboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -260,7 +260,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.MusicModal)
 				{
 					tabControl1.SelectTab(1);
-					ModalMusic_comboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					ModalMusic_comboBox.Items.AddRange(SoundEvents.ToArray());
 					ModalMusic_comboBox.Sorted = true;
 					ModalMusic_comboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -272,7 +272,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.MusicInstrument)
 				{
 					tabControl1.SelectTab(1);
-					MusicClip_comboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					MusicClip_comboBox.Items.AddRange(SoundEvents.ToArray());
 					MusicClip_comboBox.Sorted = true;
 					MusicClip_comboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -284,7 +284,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.AudioBumper)
 				{
 					tabControl1.SelectTab(2);
-					AudioBumper_comboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					AudioBumper_comboBox.Items.AddRange(SoundEvents.ToArray());
 					AudioBumper_comboBox.Sorted = true;
 					AudioBumper_comboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -296,7 +296,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.AudioSting)
 				{
 					tabControl1.SelectTab(2);
-					AudioSting_comboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					AudioSting_comboBox.Items.AddRange(SoundEvents.ToArray());
 					AudioSting_comboBox.Sorted = true;
 					AudioSting_comboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -308,7 +308,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.AudioSFX)
 				{
 					tabControl1.SelectTab(2);
-					AudioSFX_comboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					AudioSFX_comboBox.Items.AddRange(SoundEvents.ToArray());
 					AudioSFX_comboBox.Sorted = true;
 					AudioSFX_comboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -320,7 +320,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.Ambience)
 				{
 					tabControl1.SelectTab(2);
-					Ambience_ComboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					Ambience_ComboBox.Items.AddRange(SoundEvents.ToArray());
 					Ambience_ComboBox.Sorted = true;
 					Ambience_ComboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -332,7 +332,7 @@ namespace TS4SoundTool
 				else if (audioType == AudioType.UISound)
 				{
 					tabControl1.SelectTab(2);
-					UISounds_ComboBox.Items.AddRange((from x in SoundEvents select x).ToArray());
+					UISounds_ComboBox.Items.AddRange(SoundEvents.ToArray());
 					UISounds_ComboBox.Sorted = true;
 					UISounds_ComboBox.Enabled = true;
 					if (SoundEvents.Count > 0)
@@ -690,8 +690,7 @@ namespace TS4SoundTool
 			{
 				// Any failure to open is reported here and returned as null, which callers must
 				// check.
-				Package package = (Package)Package.OpenPackage(0, packagePath, readwrite);
-				return package;
+				return (Package)Package.OpenPackage(0, packagePath, readwrite);
 			}
 			catch
 			{

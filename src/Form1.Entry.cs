@@ -319,8 +319,7 @@ namespace TS4SoundTool
                         {
                             // Grid cells hold instances written as X16 hex with no "0x" prefix. A
                             // cell that isn't plain hex throws here and stops the save.
-                            ulong value = ulong.Parse(dgAUD.Rows[i].Cells[0].Value.ToString(), NumberStyles.HexNumber, CultureInfo.CurrentCulture);
-                            propx.samples[i] = value;
+                            propx.samples[i] = ulong.Parse(dgAUD.Rows[i].Cells[0].Value.ToString(), NumberStyles.HexNumber, CultureInfo.CurrentCulture);
                         }
 
                         // An unparsable gain leaves the previously loaded gain unchanged.

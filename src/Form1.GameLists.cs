@@ -441,7 +441,7 @@ namespace TS4SoundTool {
 			ModalMusic_comboBox.Items.AddRange(ModalMusic.ToArray<string>());
 			ModalMusic_comboBox.Sorted = true;
 			ModalMusic_comboBox.Enabled = true;
-			if (MusicData.ToArray<string>().Count() > 0) {
+			if (MusicData.Count > 0) {
 				MusicData_comboBox.Items.AddRange(MusicData.ToArray<string>());
 				MusicData_comboBox.Sorted = true;
 				MusicData_comboBox.Enabled = true;
