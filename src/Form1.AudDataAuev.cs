@@ -251,7 +251,7 @@ namespace TS4SoundTool
 
                             // Channel mode 3 is the MPEG audio code for mono. Every other mode has
                             // two channels.
-                            GR.MPEGchannels = (GR.MPEGchannelMode == 3) ? 1 : 2;
+                            GR.MPEGchannels = (GR.MPEGchannelMode == (int)MPEG.Mode.Mono) ? 1 : 2;
 
                             // Only the first granule with a known rate sets the stream-wide
                             // values. A sample-rate index of 3 leaves SampleRate at 0, so the next
@@ -260,21 +260,20 @@ namespace TS4SoundTool
                             {
                                 if (GR.MPEGchannels==2)
                                     ChannelValue = 4;
-                                // These are the MPEG version codes: 3 is MPEG-1, 2 is MPEG-2 and 0
-                                // is MPEG-2.5. Each sets a different family of rates.
-                                if (GR.MPEGversion == 3)
+                                // Each MPEG version sets a different family of rates.
+                                if (GR.MPEGversion == (int)MPEG.Version.MPEG1)
                                 {
                                     if (GR.MPEGsampleRateIndex == 0) SampleRate = 44100;
                                     else if (GR.MPEGsampleRateIndex == 1) SampleRate = 48000;
                                     else if (GR.MPEGsampleRateIndex == 2) SampleRate = 32000;
                                 }
-                                else if (GR.MPEGversion == 2)
+                                else if (GR.MPEGversion == (int)MPEG.Version.MPEG2)
                                 {
                                     if (GR.MPEGsampleRateIndex == 0) SampleRate = 22050;
                                     else if (GR.MPEGsampleRateIndex == 1) SampleRate = 24000;
                                     else if (GR.MPEGsampleRateIndex == 2) SampleRate = 16000;
                                 }
-                                else if (GR.MPEGversion == 0)
+                                else if (GR.MPEGversion == (int)MPEG.Version.MPEG25)
                                 {
                                     if (GR.MPEGsampleRateIndex == 0) SampleRate = 11025;
                                     else if (GR.MPEGsampleRateIndex == 1) SampleRate = 12000;
@@ -287,7 +286,7 @@ namespace TS4SoundTool
                             GR.channelInfo = new ChannelInfo[GR.MPEGchannels];
                             // Only MPEG-1 granules with Index 1 carry the 4-bit scfsi per channel.
                             // The writers test the same condition.
-                            if ((GR.Index == 1) && (GR.MPEGversion == 3))
+                            if ((GR.Index == 1) && (GR.MPEGversion == (int)MPEG.Version.MPEG1))
                             {
                                 for (int i = 0; i < GR.MPEGchannels; i++)
                                 {
@@ -301,7 +300,7 @@ namespace TS4SoundTool
                                 GR.channelInfo[i].SideInfo0 = (uint)bs.Read(32);
                                 // Together with Size and SideInfo0, this gives 59 bits of side
                                 // information per channel for MPEG-1 and 63 bits otherwise.
-                                if (GR.MPEGversion == 3)
+                                if (GR.MPEGversion == (int)MPEG.Version.MPEG1)
                                     GR.channelInfo[i].SideInfo1 = (uint)bs.Read(15);
                                 else
                                     GR.channelInfo[i].SideInfo1 = (uint)bs.Read(19);
@@ -443,7 +442,7 @@ namespace TS4SoundTool
                         bs.Write(GR.Index, 1);
 
 
-                        if ((GR.Index == 1) && (GR.MPEGversion == 3))
+                        if ((GR.Index == 1) && (GR.MPEGversion == (int)MPEG.Version.MPEG1))
                         {
                             for (int i = 0; i < GR.MPEGchannels; i++)
                             {
@@ -455,7 +454,7 @@ namespace TS4SoundTool
                         {
                             bs.Write(GR.channelInfo[i].Size, 12);
                             bs.Write((int)GR.channelInfo[i].SideInfo0, 32);
-                            if (GR.MPEGversion == 3)
+                            if (GR.MPEGversion == (int)MPEG.Version.MPEG1)
                                 bs.Write((int)GR.channelInfo[i].SideInfo1, 15);
                             else
                                 bs.Write((int)GR.channelInfo[i].SideInfo1, 19);
@@ -534,7 +533,7 @@ namespace TS4SoundTool
                         continue;
                     }
                     
-                    if ((GR.Index == 1) && (GR.MPEGversion == 3))
+                    if ((GR.Index == 1) && (GR.MPEGversion == (int)MPEG.Version.MPEG1))
                     {
                         for (int i = 0; i < GR.MPEGchannels; i++)
                         {
@@ -546,7 +545,7 @@ namespace TS4SoundTool
                     {
                         bs.Write(GR.channelInfo[i].Size, 12);
                         bs.Write((int)GR.channelInfo[i].SideInfo0, 32);
-                        if (GR.MPEGversion == 3)
+                        if (GR.MPEGversion == (int)MPEG.Version.MPEG1)
                             bs.Write((int)GR.channelInfo[i].SideInfo1, 15);
                         else
                             bs.Write((int)GR.channelInfo[i].SideInfo1, 19);
@@ -989,56 +988,56 @@ namespace TS4SoundTool
             public object ReadData(BinaryReader br, uint typeCode)
             {
                 object ret = null;
-                // These codes match DataType. Bool, int8 and uint8 are all returned as an unsigned
-                // byte. Unknown codes return null and read nothing.
-                if ((typeCode == 0) || (typeCode == 2) || (typeCode == 3))
+                // Bool, int8 and uint8 are all returned as an unsigned byte. Unknown codes return null
+                // and read nothing.
+                if ((typeCode == (uint)DataType.TYPE_BOOL) || (typeCode == (uint)DataType.TYPE_INT8) || (typeCode == (uint)DataType.TYPE_UINT8))
                 {
                     ret = br.ReadByte();
                 }
-                else if (typeCode == 1)
+                else if (typeCode == (uint)DataType.TYPE_CHAR8)
                 {
                     ret = br.ReadByte();
                 }
-                else if (typeCode == 4)
+                else if (typeCode == (uint)DataType.TYPE_INT16)
                 {
                     ret = br.ReadInt16();
                 }
-                else if (typeCode == 5)
+                else if (typeCode == (uint)DataType.TYPE_UINT16)
                 {
                     ret = br.ReadUInt16();
                 }
-                else if (typeCode == 6)
+                else if (typeCode == (uint)DataType.TYPE_INT32)
                 {
                     ret = br.ReadInt32();
                 }
-                else if (typeCode == 7)
+                else if (typeCode == (uint)DataType.TYPE_UINT32)
                 {
                     ret = br.ReadUInt32();
                 }
-                else if (typeCode == 8)
+                else if (typeCode == (uint)DataType.TYPE_INT64)
                 {
                     ret = br.ReadInt64();
                 }
-                else if (typeCode == 9)
+                else if (typeCode == (uint)DataType.TYPE_UINT64)
                 {
                     ret = br.ReadUInt64();
                 }
-                else if (typeCode == 10)
+                else if (typeCode == (uint)DataType.TYPE_FLOAT)
                 {
                     ret = br.ReadSingle();
                 }
-                else if (typeCode == 11)
+                else if (typeCode == (uint)DataType.TYPE_STRING8)
                 {
                     ret = ReadOffsetString(br);
                 }
-                else if (typeCode == 12)
+                else if (typeCode == (uint)DataType.TYPE_HASHEDSTRING8)
                 {
                     HashedString tempVal = new HashedString();
                     tempVal.mString = ReadOffsetString(br);
                     tempVal.mHash = br.ReadUInt32();
                     ret = tempVal;
                 }
-                else if (typeCode == 13)
+                else if (typeCode == (uint)DataType.TYPE_OBJECT)
                 {
                     ObjectRef tempVal = new ObjectRef();
                     // Only the target offset is kept. mValue is not read from the data.
@@ -1046,21 +1045,21 @@ namespace TS4SoundTool
                     tempVal.mValue = 0;
                     ret = tempVal;
                 }
-                else if (typeCode == 14)
+                else if (typeCode == (uint)DataType.TYPE_VECTOR)
                 {
                     Vector tempVal = new Vector();
                     tempVal.mDataOffset = GetOffset(br);
                     tempVal.mCount = br.ReadUInt32();
                     ret = tempVal;
                 }
-                else if (typeCode == 15)
+                else if (typeCode == (uint)DataType.TYPE_FLOAT2)
                 {
                     Vector2 tempVal = new Vector2();
                     tempVal.x = br.ReadSingle();
                     tempVal.y = br.ReadSingle();
                     ret = tempVal;
                 }
-                else if (typeCode == 16)
+                else if (typeCode == (uint)DataType.TYPE_FLOAT3)
                 {
                     Vector3 tempVal = new Vector3();
                     tempVal.x = br.ReadSingle();
@@ -1068,7 +1067,7 @@ namespace TS4SoundTool
                     tempVal.z = br.ReadSingle();
                     ret = tempVal;
                 }
-                else if (typeCode == 17)
+                else if (typeCode == (uint)DataType.TYPE_FLOAT4)
                 {
                     Vector4 tempVal = new Vector4();
                     tempVal.x = br.ReadSingle();
@@ -1077,13 +1076,13 @@ namespace TS4SoundTool
                     tempVal.w = br.ReadSingle();
                     ret = tempVal;
                 }
-                else if (typeCode == 18)
+                else if (typeCode == (uint)DataType.TYPE_TABLESETREFERENCE)
                 {
                     TableSetRef tempVal = new TableSetRef();
                     tempVal.mValue = br.ReadUInt64();
                     ret = tempVal;
                 }
-                else if (typeCode == 19)
+                else if (typeCode == (uint)DataType.TYPE_RESOURCEKEY)
                 {
                     ResourceKey tempVal = new ResourceKey();
                     tempVal.mInstance = br.ReadUInt64();
@@ -1091,7 +1090,7 @@ namespace TS4SoundTool
                     tempVal.mGroup = br.ReadUInt32();
                     ret = tempVal;
                 }
-                else if (typeCode == 20)
+                else if (typeCode == (uint)DataType.TYPE_LOCKEY)
                 {
                     LocKey tempVal = new LocKey();
                     tempVal.mKey = br.ReadUInt32();

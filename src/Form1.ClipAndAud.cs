@@ -914,12 +914,12 @@ namespace TS4SoundTool
                         granule.MPEGmodeExtension = (byte)bitReader.Read(2);
                         granule.Index = (byte)bitReader.Read(1); //1bit
                         // Channel mode 3 is single channel; every other mode carries two.
-                        granule.MPEGchannels = granule.MPEGchannelMode == 3 ? 1 : 2;
+                        granule.MPEGchannels = granule.MPEGchannelMode == (int)MPEG.Mode.Mono ? 1 : 2;
                         granule.channelInfo = new ChannelInfo[granule.MPEGchannels];
 
                         // Four scfsi bits per channel are present only when Index is 1 and the
                         // version field is 3.
-                        if (granule.Index == 1 && granule.MPEGversion == 3)
+                        if (granule.Index == 1 && granule.MPEGversion == (int)MPEG.Version.MPEG1)
                         {
                             for (int j = 0; j < granule.MPEGchannels; j++)
                             {
@@ -934,7 +934,7 @@ namespace TS4SoundTool
                             // of that channel's data, which is copied below.
                             granule.channelInfo[j].Size = bitReader.Read(12);
                             granule.channelInfo[j].SideInfo0 = (uint)bitReader.Read(32);
-                            if(granule.MPEGversion == 3) granule.channelInfo[j].SideInfo1 = (uint)bitReader.Read(15);
+                            if(granule.MPEGversion == (int)MPEG.Version.MPEG1) granule.channelInfo[j].SideInfo1 = (uint)bitReader.Read(15);
                             else granule.channelInfo[j].SideInfo1 = (uint)bitReader.Read(19);
                         }
 

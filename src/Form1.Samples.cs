@@ -425,7 +425,7 @@ namespace TS4SoundTool
                                     granule.channelInfo[i].Size = 0;
                                     granule.channelInfo[i].SideInfo0 = 0x690000;
                                     granule.channelInfo[i].SideInfo1 = 4;
-                                    if (granule.MPEGversion == 3)
+                                    if (granule.MPEGversion == (int)MPEG.Version.MPEG1)
                                         GranuleSize += 59;
                                     else
                                         GranuleSize += 63;
@@ -454,7 +454,7 @@ namespace TS4SoundTool
 
                                 // Index 1 granules with MPEGversion 3 take 4 more bits per
                                 // channel, so stereo gives 143 bits, which is 18 bytes.
-                                if (granule.Index == 1 && granule.MPEGversion == 3)
+                                if (granule.Index == 1 && granule.MPEGversion == (int)MPEG.Version.MPEG1)
                                 {
                                     for (int i = 0; i < granule.MPEGchannels; i++)
                                     {
@@ -468,7 +468,7 @@ namespace TS4SoundTool
                                     granule.channelInfo[i].Size = 0;
                                     granule.channelInfo[i].SideInfo0 = 0x690000;
                                     granule.channelInfo[i].SideInfo1 = 4;
-                                    if (granule.MPEGversion == 3)
+                                    if (granule.MPEGversion == (int)MPEG.Version.MPEG1)
                                         GranuleSize += 59;
                                     else
                                         GranuleSize += 63;
@@ -557,7 +557,7 @@ namespace TS4SoundTool
                                 granule.channelInfo[i].Size = 0;
                                 granule.channelInfo[i].SideInfo0 = 0x690000;
                                 granule.channelInfo[i].SideInfo1 = 4;
-                                if (granule.MPEGversion == 3)
+                                if (granule.MPEGversion == (int)MPEG.Version.MPEG1)
                                     GranuleSize += 59;
                                 else
                                     GranuleSize += 63;
@@ -590,7 +590,7 @@ namespace TS4SoundTool
                             granule.UncOffset = 0;
                            GranuleSize = 17;
 
-                                if (granule.Index == 1 && granule.MPEGversion == 3)
+                                if (granule.Index == 1 && granule.MPEGversion == (int)MPEG.Version.MPEG1)
                                 {
                                     for (int i = 0; i < granule.MPEGchannels; i++)
                                     {
@@ -604,7 +604,7 @@ namespace TS4SoundTool
                                     granule.channelInfo[i].Size = 0;
                                     granule.channelInfo[i].SideInfo0 = 0x690000;
                                     granule.channelInfo[i].SideInfo1 = 4;
-                                    if (granule.MPEGversion == 3)
+                                    if (granule.MPEGversion == (int)MPEG.Version.MPEG1)
                                         GranuleSize += 59;
                                     else
                                         GranuleSize += 63;
