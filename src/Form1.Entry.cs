@@ -640,24 +640,24 @@ namespace TS4SoundTool
                             int frame = 0;
                             if (resourceType == 0x01EEF63A)
                             {
-                                sb.AppendFormat($"Codec {aud.Codec.ToString()} - TotalSamples {aud.TotalSamples}");
+                                sb.Append($"Codec {aud.Codec.ToString()} - TotalSamples {aud.TotalSamples}");
                                 sb.AppendLine();
                                 // The length is total samples over the sample rate, rounded to 0.1
                                 // s, so 220500 / 44100 gives 5.0s. The guard avoids division by
                                 // zero.
                                 if (aud.TotalSamples > 0 && aud.SampleRate > 0)
                                 {
-                                    sb.AppendFormat($"Length {Math.Round((decimal)aud.TotalSamples / (decimal)aud.SampleRate, 1)}s");
+                                    sb.Append($"Length {Math.Round((decimal)aud.TotalSamples / (decimal)aud.SampleRate, 1)}s");
                                     sb.AppendLine();
                                 }
                             }
                             else
                             {
-                                sb.AppendFormat($"Codec {aud.Codec.ToString()} - Ch.Value {aud.ChannelValue.ToString("X")} - SampleRate {aud.SampleRate} - Flags {aud.Reserved.ToString("X")} - TotalSamples {aud.TotalSamples}/{aud.TotalSamples2} - BlockSize {aud.SingleBlockSize}");
+                                sb.Append($"Codec {aud.Codec.ToString()} - Ch.Value {aud.ChannelValue.ToString("X")} - SampleRate {aud.SampleRate} - Flags {aud.Reserved.ToString("X")} - TotalSamples {aud.TotalSamples}/{aud.TotalSamples2} - BlockSize {aud.SingleBlockSize}");
                                 sb.AppendLine();
                                 if (aud.TotalSamples > 0 && aud.SampleRate > 0)
                                 {
-                                    sb.AppendFormat($"Length {Math.Round((decimal)aud.TotalSamples / (decimal)aud.SampleRate, 1)}s");
+                                    sb.Append($"Length {Math.Round((decimal)aud.TotalSamples / (decimal)aud.SampleRate, 1)}s");
                                     sb.AppendLine();
                                 }
                             }
@@ -665,9 +665,9 @@ namespace TS4SoundTool
                             foreach (AUD.Granule gran in aud.Granules)
                             {
                                 if (resourceType == 0x01EEF63A)
-                                    sb.AppendFormat($"-------------------------------------Block {gran.Block} Size {gran.BlockSize} Index {gran.Index} Falgs {gran.Flags}-----------------------------------");
+                                    sb.Append($"-------------------------------------Block {gran.Block} Size {gran.BlockSize} Index {gran.Index} Falgs {gran.Flags}-----------------------------------");
                                 else
-                                    sb.AppendFormat($"-------------------------------------------Frame {frame} Granule {gran.Index}-------------------------------------------");
+                                    sb.Append($"-------------------------------------------Frame {frame} Granule {gran.Index}-------------------------------------------");
                                 sb.AppendLine();
                                 // Found smaller initial granule than expected
                                 if (gran.MPEGversion == 0 && gran.MPEGsampleRateIndex == 0 && gran.MPEGchannelMode == 0 && gran.MPEGmodeExtension == 0 && gran.Index == 0)
@@ -675,75 +675,75 @@ namespace TS4SoundTool
                                     break;
                                 }
                                 // MPEG header
-                                sb.AppendFormat($"[");
+                                sb.Append("[");
                                 if (gran.MPEGversion == (int)MPEG.Version.MPEG1)
                                 {
-                                    sb.AppendFormat($"MPEG 1.0");
+                                    sb.Append("MPEG 1.0");
                                     // The index follows the standard MPEG sample rate table for
                                     // each version. Index 3 is reserved and is printed as 0 Hz.
                                     if (gran.MPEGsampleRateIndex == 0)
-                                        sb.AppendFormat($" - 44100 Hz");
+                                        sb.Append(" - 44100 Hz");
                                     else if (gran.MPEGsampleRateIndex == 1)
-                                        sb.AppendFormat($" - 48000 Hz");
+                                        sb.Append(" - 48000 Hz");
                                     else if (gran.MPEGsampleRateIndex == 2)
-                                        sb.AppendFormat($" - 32000 Hz");
+                                        sb.Append(" - 32000 Hz");
                                     else
-                                        sb.AppendFormat($" - 0 Hz");
+                                        sb.Append(" - 0 Hz");
                                 }
                                 else if (gran.MPEGversion == (int)MPEG.Version.MPEG2)
                                 {
-                                    sb.AppendFormat($"MPEG 2.0");
+                                    sb.Append("MPEG 2.0");
                                     if (gran.MPEGsampleRateIndex == 0)
-                                        sb.AppendFormat($" - 22050 Hz");
+                                        sb.Append(" - 22050 Hz");
                                     else if (gran.MPEGsampleRateIndex == 1)
-                                        sb.AppendFormat($" - 24000 Hz");
+                                        sb.Append(" - 24000 Hz");
                                     else if (gran.MPEGsampleRateIndex == 2)
-                                        sb.AppendFormat($" - 16000 Hz");
+                                        sb.Append(" - 16000 Hz");
                                     else
-                                        sb.AppendFormat($" - 0 Hz");
+                                        sb.Append(" - 0 Hz");
                                 }
                                 else if (gran.MPEGversion == (int)MPEG.Version.MPEG25)
                                 {
-                                    sb.AppendFormat($"MPEG 2.5");
+                                    sb.Append("MPEG 2.5");
                                     if (gran.MPEGsampleRateIndex == 0)
-                                        sb.AppendFormat($" - 11025 Hz");
+                                        sb.Append(" - 11025 Hz");
                                     else if (gran.MPEGsampleRateIndex == 1)
-                                        sb.AppendFormat($" - 12000 Hz");
+                                        sb.Append(" - 12000 Hz");
                                     else if (gran.MPEGsampleRateIndex == 2)
-                                        sb.AppendFormat($" - 8000 Hz");
+                                        sb.Append(" - 8000 Hz");
                                     else
-                                        sb.AppendFormat($" - 0 Hz");
+                                        sb.Append(" - 0 Hz");
                                 }
                                 else
                                 {
-                                    sb.AppendFormat($"Reserved");
+                                    sb.Append("Reserved");
                                 }
                                 if (gran.MPEGchannelMode == (int)MPEG.Mode.Stereo)
-                                    sb.AppendFormat($" - STEREO");
+                                    sb.Append(" - STEREO");
                                 else if (gran.MPEGchannelMode == (int)MPEG.Mode.JointStereo)
-                                    sb.AppendFormat($" - JOINT_STEREO");
+                                    sb.Append(" - JOINT_STEREO");
                                 else if (gran.MPEGchannelMode == (int)MPEG.Mode.DualChannel)
-                                    sb.AppendFormat($" - DUAL_CHANNEL");
+                                    sb.Append(" - DUAL_CHANNEL");
                                 else if (gran.MPEGchannelMode == (int)MPEG.Mode.Mono)
-                                    sb.AppendFormat($" - MONO");
-                                sb.AppendFormat($" - Ext: 0x{gran.MPEGmodeExtension.ToString("X1")}");
+                                    sb.Append(" - MONO");
+                                sb.Append($" - Ext: 0x{gran.MPEGmodeExtension.ToString("X1")}");
 
-                                sb.AppendFormat($"]  ");
+                                sb.Append("]  ");
                                 // Side-info
-                                sb.AppendFormat($"[Scfsi {gran.channelInfo[0].Scfsi} - Size {gran.channelInfo[0].Size} - SideInfo0 0x{gran.channelInfo[0].SideInfo0.ToString("X4")} - SideInfo1 0x{gran.channelInfo[0].SideInfo1.ToString("X4")}]");
+                                sb.Append($"[Scfsi {gran.channelInfo[0].Scfsi} - Size {gran.channelInfo[0].Size} - SideInfo0 0x{gran.channelInfo[0].SideInfo0.ToString("X4")} - SideInfo1 0x{gran.channelInfo[0].SideInfo1.ToString("X4")}]");
 
                                 sb.AppendLine();
                                 // Uncompressed data
                                 if (gran.UncCount > 0)
                                 {
-                                    sb.AppendFormat($"[UncCount {gran.UncCount} - UncOffset {gran.UncOffset}]");
+                                    sb.Append($"[UncCount {gran.UncCount} - UncOffset {gran.UncOffset}]");
                                     sb.AppendLine();
                                     // Values run to UncCount times the channel count. A break
                                     // follows i = 20, 40 and so on, so the first line holds 21
                                     // values and later lines hold 20.
                                     for (int i = 0; i < gran.UncCount * gran.MPEGchannels; i++)
                                     {
-                                        sb.AppendFormat($"{gran.UncData[i].ToString("X4")} ");
+                                        sb.Append($"{gran.UncData[i].ToString("X4")} ");
                                         if (i > 0 && i % 20 == 0)
                                             sb.AppendLine();
                                     }
