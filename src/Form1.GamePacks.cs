@@ -36,22 +36,22 @@ namespace TS4SoundTool
 
                 // The executable's own folder is used, not the current working directory, so
                 // Install_Dir.txt must sit beside the program.
-                string tempCurLoc = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                string selfLocation = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
                 // Builds the full path of Install_Dir.txt in the executable's folder.
-                string temp_Install_Dir_File_Location = tempCurLoc + "\\Install_Dir.txt";
+                string installDirFileName = selfLocation + "\\Install_Dir.txt";
 
-                FileInfo tempInstallDir = new FileInfo(temp_Install_Dir_File_Location);
+                FileInfo installDirFile = new FileInfo(installDirFileName);
 
                 // If the file is missing, no path is left to try. The message tells the user where
                 // to create the file.
-                if (tempInstallDir.Exists)
+                if (installDirFile.Exists)
                 {
 
                     try
                     {
 
-                        using (StreamReader sr = new StreamReader(temp_Install_Dir_File_Location))
+                        using (StreamReader sr = new StreamReader(installDirFileName))
                         {
                             // Only the first line is read, and it is used as written; the rest of
                             // the file is ignored. An empty file makes ReadLine return null, which
@@ -65,7 +65,7 @@ namespace TS4SoundTool
 
                         // Any failure to open or read the file ends up here. The original
                         // exception is dropped, and the caller only sees a new IOException.
-                        MessageBox.Show(String.Format("Unable to read content of {0}.", temp_Install_Dir_File_Location), Title_Label);
+                        MessageBox.Show(String.Format("Unable to read content of {0}.", installDirFileName), Title_Label);
                         throw new IOException();
 
                     }
@@ -75,7 +75,7 @@ namespace TS4SoundTool
                     if (String.IsNullOrWhiteSpace(Installation_Directory_Path))
                     {
 
-                        MessageBox.Show(String.Format("{0} does not contain a path to your Sims 4 installation directory.", temp_Install_Dir_File_Location), Title_Label);
+                        MessageBox.Show(String.Format("{0} does not contain a path to your Sims 4 installation directory.", installDirFileName), Title_Label);
                         throw new IOException();
 
                     }
@@ -96,7 +96,7 @@ namespace TS4SoundTool
                 else
                 {
 
-                    MessageBox.Show(String.Format("Unable to locate Sims 4 installation directory in the Windows Registry, please create a file named Install_Dir.txt in {0} containing one line with the path to your Sims 4 installation directory.", tempCurLoc), Title_Label);
+                    MessageBox.Show(String.Format("Unable to locate Sims 4 installation directory in the Windows Registry, please create a file named Install_Dir.txt in {0} containing one line with the path to your Sims 4 installation directory.", selfLocation), Title_Label);
                     throw new IOException();
 
                 }
